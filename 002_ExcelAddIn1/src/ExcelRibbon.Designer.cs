@@ -5,6 +5,11 @@ namespace ExcelAddIn1 {
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 
+        public ExcelRibbon()
+            : base(Globals.Factory.GetRibbonFactory()) {
+            InitializeComponent();
+        }
+
         internal Microsoft.Office.Tools.Ribbon.RibbonTab tab1;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup group3;
         internal Microsoft.Office.Tools.Ribbon.RibbonButton button8;

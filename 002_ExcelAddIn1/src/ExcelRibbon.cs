@@ -74,7 +74,7 @@ namespace ExcelAddIn1 {
         /// </summary>
         public static Stack<string> CellStack = new Stack<string>();
         public static Stack<string> SheetStack = new Stack<string>();
-        static Visualizer vis = new Visualizer();
+        static Visualizer vis = null;
         
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace ExcelAddIn1 {
             // consecutive.
             int funcnum = 1;
             foreach (Cell item in CD.Cells) {
-                if (item.Type == CellType.Function) {
+                if (item.Type == CellType.Fun) {
                     FunProps fprops = (FunProps)item.Props;
                     if (fprops.Arguments.Count > 0) {
                         defs += "Dim ArgDesc" + Convert.ToString(funcnum) + "(1 To " + Convert.ToString(fprops.Arguments.Count) + ") As String\n";
@@ -448,7 +448,7 @@ namespace ExcelAddIn1 {
                                 // An argument's text comes from the cell definition whose
                                 // "Sheet!Ref" equals the argument's reference, written as "desc
                                 // (unit), symbol".
-                                if ((itemarg.Type == CellType.Cell) && (itemarg.Worksheet + "!" + itemarg.Ref == argument.Reference)) {
+                                if ((itemarg.Type == CellType.Var) && (itemarg.Worksheet + "!" + itemarg.Ref == argument.Reference)) {
                                     defs += itemarg.Props.Desc + " (" + itemarg.Props.Unit + "), " + itemarg.Props.Symbol + "\"\n";
                                     gotit = true;
                                 }

@@ -20,7 +20,7 @@ namespace ExcelAddIn1
             icase.AddItem("Ws").SetStr(aCell.Props.Worksheet);
             // The type is stored twice, as text under "Type" and as an integer under "M".
             icase.AddItem("M").SetInt((int)aCell.Type);
-            if (aCell.Type == CellType.FUN)
+            if (aCell.Type == CellType.Fun)
             {
                 // This cast holds only because FUN cells carry FunProps.
                 FunProps funprops = (FunProps)aCell.Props;
