@@ -1,0 +1,10 @@
+// Stands in for the parts of Excel's Workbook that the add-in keeps in it: the VBA project and the
+// custom XML parts.
+namespace Microsoft.Office.Interop.Excel
+{
+    public partial class Workbook
+    {
+        public Microsoft.Vbe.Interop.VBProject VBProject { get; } = new Microsoft.Vbe.Interop.VBProject();
+        public Microsoft.Office.Core.CustomXMLParts CustomXMLParts { get; } = new Microsoft.Office.Core.CustomXMLParts();
+    }
+}
