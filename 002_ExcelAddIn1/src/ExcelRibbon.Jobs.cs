@@ -151,8 +151,11 @@ namespace ExcelAddIn1 {
             Visual newWPF = (Visual)vis.elementHost1.Child;
             newWPF.area.Content = WPFRender.RenderNode(tree);
             newWPF.eqbox.Text = formula;
+            // Node positions index the formula as shown in eqbox; ControlClicked and RenderTree
+            // each add one back after subtracting equationOffset.
+            equationOffset = 1;
             vis.treeView1.Nodes.Clear();
-            RenderTree(tree, vis.treeView1.Nodes.Add(formula), formula, 0, false);
+            RenderTree(tree, vis.treeView1.Nodes.Add(formula), formula, 1, false);
             visactive = true;
             vis.Show();
         }

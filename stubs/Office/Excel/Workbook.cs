@@ -29,6 +29,7 @@ namespace Microsoft.Office.Interop.Excel
             using (SpreadsheetDocument doc = SpreadsheetDocument.Open(path, false))
             {
                 WorkbookPart part = doc.WorkbookPart;
+                LoadParts(part);
                 List<string> shared = part.SharedStringTablePart?.SharedStringTable.Elements<X.SharedStringItem>().Select(s => s.InnerText).ToList();
                 foreach (X.Sheet xs in part.Workbook.Sheets.Elements<X.Sheet>())
                 {
