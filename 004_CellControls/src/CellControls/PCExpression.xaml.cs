@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ExcelParser;
+using static ExcelParser.ExcelParser;
 
 namespace CellControls {
 	public partial class PCExpression : PControl {
@@ -43,8 +44,8 @@ namespace CellControls {
 
 		public override bool ParseNode( ExcelParser.PNode aNode) {
 			ExcelNode = aNode;
-			// A numeric node only wraps its value, so its child is rendered in its place.
-			if (aNode.token == (int)ExcelParser.Tokens.numeric) {
+			// An expression node only wraps its value, so its child is rendered in its place.
+			if (aNode.token == PNExpression) {
 				return(ParseNode(aNode.Nodes[0]));
 			}
 			ColumnDefinitions.Clear();
@@ -75,7 +76,7 @@ namespace CellControls {
 
 		public bool ParseBrack( ExcelParser.PNode aNode) {
 			ExcelNode = aNode;
-			if (aNode.token == (int)ExcelParser.Tokens.numeric) {
+			if (aNode.token == PNExpression) {
 				return(ParseNode(aNode.Nodes[0]));
 			}
 			ColumnDefinitions.Clear();

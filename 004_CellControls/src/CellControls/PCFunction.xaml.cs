@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ExcelParser;
+using static ExcelParser.ExcelParser;
 
 namespace CellControls {
 	public partial class PCFunction : PControl {
@@ -81,7 +82,7 @@ namespace CellControls {
 
 		public override bool ParseNode( ExcelParser.PNode aNode) {
 			ExcelNode = aNode;
-			if (aNode.token == (int)ExcelParser.Tokens.named) {
+			if (aNode.token == PNUnary) {
 				funname.Text = aNode.text;
 				addRow(CellControls.WPFRender.RenderNode(aNode.Nodes[0]),false);
 				return true;
@@ -110,7 +111,7 @@ namespace CellControls {
 				bool gap = false;
 				// A single argument, or a node that is not a bracket list, goes in one unindented
 				// row; otherwise each bracketed argument gets its own row.
-				if (aNode.Nodes[1].Nodes[0].Nodes.Count == 1 || aNode.Nodes[1].Nodes[0].token != (int)Tokens.parBrackets)
+				if (aNode.Nodes[1].Nodes[0].Nodes.Count == 1 || aNode.Nodes[1].Nodes[0].token != PNParam)
 					addRow(CellControls.WPFRender.RenderNode(aNode.Nodes[1]), gap);
 				else {
 					for (int i = 0; i < aNode.Nodes[1].Nodes[0].Nodes.Count; i++) {

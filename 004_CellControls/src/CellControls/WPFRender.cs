@@ -8,6 +8,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using ExcelParser;
+using static ExcelParser.ExcelParser;
 
 namespace CellControls {
 	public static class WPFRender {
@@ -45,29 +46,29 @@ namespace CellControls {
 		public static PControl RenderNode(ExcelParser.PNode aNode) {
 			PControl pc = null;
 			switch (aNode.token) {
-				case (int)Tokens.numeric:
-					// Numeric nodes are wrappers, so their single child is rendered instead.
+				case PNExpression:
+					// Expression nodes are wrappers, so their single child is rendered instead.
 					return RenderNode(aNode.Nodes[0]);
-				case (int)Tokens.expression:
+				case PNAdd:
 				{
 					pc = new PCExpression();
 					pc.ParseNode(aNode);
 					break;
 				}
-				case (int)Tokens.named:
+				case PNUnary:
 				{
 					pc = new PCFunction();
 					pc.ParseNode(aNode);
 					pc.ExcelNode = aNode;
 					break;
 				}
-				case (int)Tokens.parrange:
+				case PNCellRange:
 				{
 					pc = new PCExpression();
 					(pc as PCExpression).ParseRange(aNode);
 					break;
 				}
-				case (int)Tokens.Var4:
+				case PNCell:
 				{
 					pc = new CellGrid();
 					pc.ParseNode(aNode);
@@ -75,7 +76,7 @@ namespace CellControls {
 					pc.Height = double.NaN;
 					break;
 				}
-				case (int)Tokens.funExpr:
+				case PNFunc:
 				{
 					// PI matches case-sensitively, while if and power ignore case.
 					if (aNode.Nodes[0].text == "PI") {
@@ -98,24 +99,24 @@ namespace CellControls {
 					}
 					break;
 				}
-				case (int)Tokens.parBrackets:
+				case PNParam:
 				{
 					pc = new PCExpression();
 					(pc as PCExpression).ParseBrack(aNode.Nodes[0]);
 					break;
 				}
-				case (int)Tokens.kwtList:
+				case PNExpr:
 				{
 					pc = new PCExpression();
 					pc.ParseNode(aNode);
 					break;
 				}
-				case (int)Tokens.commaSparated: {
+				case PNRela: {
 					pc = new PCExpression();
 					pc.ParseNode(aNode);
 					break;
 				}
-				case (int)Tokens.mwBrackets: {
+				case PNBracket2: {
 					pc = new PCBrackets();
 					// Mode false is used only when this node is the second child of a root node;
 					// every other position uses true.
@@ -126,7 +127,7 @@ namespace CellControls {
 					}
 					break;
 				}
-				case (int)Tokens.expr: {
+				case PNMult: {
 					if (aNode.text == "/") {
 						pc = new PCDivide();
 						pc.ParseNode(aNode);
@@ -147,8 +148,8 @@ namespace CellControls {
 			}
 			if (pc != null) {
 				pc.MouseDown += new MouseButtonEventHandler(PControl_MouseDown);
-				// Var4 controls keep their own cursor; all others show an I-beam.
-				if (aNode.token != (int)Tokens.Var4)
+				// Cell controls keep their own cursor; all others show an I-beam.
+				if (aNode.token != PNCell)
 					pc.Cursor = Cursors.IBeam;
 			}
 			return pc;

@@ -53,9 +53,9 @@ namespace ExcelParser
         private static String VBPrefixNode(PNode aNode, String aPrefix, String aSeparator, HandleCell CellHandler)
         {
             string ss = "";
-            // CELLDISPLAY is rendered by the cell handler and then wrapped, instead of rendering
+            // A cell range is rendered by the cell handler and then wrapped, instead of rendering
             // its children.
-            if (aNode.token == Plexer.CELLDISPLAY) return aPrefix + "(" + VBExpression(aNode, CellHandler) + ")";
+            if (aNode.token == ExcelParser.PNCellRange) return aPrefix + "(" + VBExpression(aNode, CellHandler) + ")";
             foreach (PNode node in aNode.Nodes)
                 if (ss == "") ss = VBExpression(node, CellHandler);
                 else ss += aSeparator + VBExpression(node, CellHandler);
@@ -77,42 +77,40 @@ namespace ExcelParser
             {
                 switch (Node.token)
                 {
-                    case Plexer.OWS: Text = (Node.text); break;
-                    case Plexer.BRACKET: 
+                    case ExcelParser.PNNew: Text = (Node.text); break;
+                    case ExcelParser.PNExpression: 
                         // One child renders as a unary form with spaces around the operator text.
                         // Otherwise exactly the first two children are joined with " = ".
                         if (Node.Nodes.Count == 1) Text = (" " + Node.text + " " + VBExpression(Node.Nodes[0], CellHandler));
                         else Text = VBExpression(Node.Nodes[0], CellHandler) + " = " + VBExpression(Node.Nodes[1], CellHandler);
                         break;
-                    case Plexer.OR: Text = (VBInfixNode(Node, Node.text , CellHandler )); break;
-                    case Plexer.AND: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
-                    case Plexer.NOT: Text = (Node.text + VBExpression(aNode.Nodes[0], CellHandler)); break;
-                    case Plexer.ADDSUB: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
-                    case Plexer.GG: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
-                    case Plexer.FUNCTION: Text = (Node.text); break;
-                    case Plexer.FCALL:
-                        // A COMMA argument list already supplies its own brackets through
+                    case ExcelParser.PNExpr: Text = (VBInfixNode(Node, Node.text , CellHandler )); break;
+                    case ExcelParser.PNMult: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
+                    case ExcelParser.PNUnary: Text = (Node.text + VBExpression(aNode.Nodes[0], CellHandler)); break;
+                    case ExcelParser.PNAdd: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
+                    case ExcelParser.PNRela: Text = (VBInfixNode(Node, Node.text, CellHandler)); break;
+                    case ExcelParser.PNIdent: Text = (Node.text); break;
+                    case ExcelParser.PNFunc:
+                        // A PNParam argument list already supplies its own brackets through
                         // VBPrefixNode, so brackets are only added around a single argument.
-                        if (Node.Nodes[1].Nodes[0].token == Plexer.COMMA) 
+                        if (Node.Nodes[1].Nodes[0].token == ExcelParser.PNParam) 
                             Text = (VBExpression(Node.Nodes[0], CellHandler) +
                            VBExpression(Node.Nodes[1].Nodes[0], CellHandler));
                         else 
                             Text = (VBExpression(Node.Nodes[0], CellHandler) + "(" +
                             VBExpression(Node.Nodes[1].Nodes[0], CellHandler) + ")");
                         break;
-                    case Plexer.SUM: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
-                    case Plexer.COUNT: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
-                    case Plexer.COMMA: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
-                    case Plexer.BOOL: Text = (Node.text); break;
-                    case Plexer.NUMBER: Text = (Node.text); break;
-                    case Plexer.STRING: Text = ('"' + Node.text + '"'); break;
-                    case Plexer.SEQUENCE: Text = ('"' + Node.text + '"'); break;
-                    case Plexer.LCELL: Text = (CellHandler(Node)); break;
-                    case Plexer.CELL: Text = (Node.text); break;
+                    case ExcelParser.PNBracket2: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
+                    case ExcelParser.PNRange: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
+                    case ExcelParser.PNParam: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
+                    case ExcelParser.PNInt: Text = (Node.text); break;
+                    case ExcelParser.PNFloat: Text = (Node.text); break;
+                    case ExcelParser.PNCell: Text = (CellHandler(Node)); break;
+                    case ExcelParser.PNString: Text = (Node.text); break;
                     // The sheet, "!" and the last two child texts are joined with no separator
                     // between them.
-                    case Plexer.SHEETCELL: Text = (Node.Nodes[0].text + "!" + Node.Nodes[1].text + Node.Nodes[2].text); break;
-                    case Plexer.CELLDISPLAY: Text = (CellHandler(Node)); break;
+                    case ExcelParser.PNTableCell: Text = (Node.Nodes[0].text + "!" + Node.Nodes[1].text + Node.Nodes[2].text); break;
+                    case ExcelParser.PNCellRange: Text = (CellHandler(Node)); break;
                 }
             }
             catch (Exception e) { Text = "Error(" + e.Message + ")"; }

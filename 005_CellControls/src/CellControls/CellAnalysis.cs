@@ -29,7 +29,7 @@ namespace CellControls
                 try
                 {
                     PCellNode aDataRef = (PCellNode)aData;
-                    Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Input);
+                    Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Var);
                     // Both the reference and the worksheet are compared case-insensitively,
                     // against the resolved global cell rather than the raw reference.
                     if (expectedResult.Ref.ToLower() == aCell.Ref.ToLower() &&
@@ -73,7 +73,7 @@ namespace CellControls
                 // Found a cell
                 PCellNode aDataRef = (PCellNode)aData;
                 // A token 13 node is always cast to PCellNode here, and no exception is caught.
-                Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Input);
+                Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Var);
                 RetList.Add(expectedResult);
                 return RetList;
             }
@@ -83,7 +83,7 @@ namespace CellControls
                 // simplest thing to do is to pick up the relevant text from the tree, even though the
                 // tree can generally be trusted in this case - so I'm limiting this to 2d, rather
                 // than chasing down the possibility of something like F8:B3:K3 !
-                string OnlySheet = aData.Nodes[0].Nodes[2].text;
+                string OnlySheet = aData.Nodes[0].Nodes[0].text;
                 if (OnlySheet == "") OnlySheet = homesheet.Name;
                 int aTop = Convert.ToInt32(aData.Nodes[0].Nodes[2].text);
                 int aBottom = Convert.ToInt32(aData.Nodes[1].Nodes[2].text);
@@ -105,7 +105,7 @@ namespace CellControls
                             if (sheet.Name == OnlySheet)
                             {
                                 Excel.Range dummyRange = (Excel.Range)sheet.get_Range(refAddress, System.Type.Missing);
-                                Cell expectedResult = CheckGlobal(dummyRange, global, CellType.Input);
+                                Cell expectedResult = CheckGlobal(dummyRange, global, CellType.Var);
                                 RetList.Add(expectedResult);
                             }
                         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExcelParser;
+using static ExcelParser.ExcelParser;
 using CellControls;
 using Microsoft.Office.Interop.Excel;
 
@@ -36,14 +37,14 @@ namespace SourceGen
         /// </summary>
         private static string HandleCell(PNode node)
         {
-            if (node.token == ExcelToken.Range)
+            if (node.token == PNCellRange)
             {
                 return HandleProps.generateRange(node);
             }
 
 
          
-            if (node.token == ExcelToken.Cell)
+            if (node.token == PNCell)
             {
                 // Children are taken as sheet, column, row in that order; an empty sheet text
                 // means no prefix was written.
@@ -103,14 +104,14 @@ namespace SourceGen
         /// </summary>
         private static string HandleCell_Struct(PNode node)
         {
-            if (node.token == ExcelToken.Range)
+            if (node.token == PNCellRange)
             {
                 return HandleProps.generateRange(node);
             }
 
 
 
-            if (node.token == ExcelToken.Cell)
+            if (node.token == PNCell)
             {
                 string local = node.Nodes[1].text + node.Nodes[2].text;
                 string external = node.Nodes[0].text + "!" + node.Nodes[1].text + node.Nodes[2].text;
@@ -123,7 +124,7 @@ namespace SourceGen
                         string CRef = C.Ref.ToLower().Replace("$", "");
                         if (CRef == local.ToLower() || CRef == external.ToLower())
                         {
-                            if (C.Type == CellType.Output)
+                            if (C.Type == CellType.Fun)
                             {
                                 return "output." + C.Name;
                             }
@@ -184,7 +185,7 @@ namespace SourceGen
             // once, and any non-output cell returns true without a check.
             foreach (Argument arg in props.Arguments)
             {
-                if (aCell.Type != CellType.Output)
+                if (aCell.Type != CellType.Fun)
                 {
                     continue;
                 }
@@ -226,7 +227,7 @@ namespace SourceGen
 
         public static List<Cell> TraceTree(Cell FunCell, CellDefs CD, Workbook book)
         {
-            if (FunCell.Type != CellType.Output)
+            if (FunCell.Type != CellType.Fun)
             {
                 System.Windows.Forms.MessageBox.Show("CELL IS NOT A FUNCTION");
                 return null;
@@ -253,7 +254,7 @@ namespace SourceGen
                 {
                     if (aCell.Worksheet + "!" + aCell.Ref == arg.Reference)
                     {
-                        if (aCell.Type == CellType.Output)
+                        if (aCell.Type == CellType.Fun)
                         {
                             // Recursion follows only Output cells; there is no visited set, so a
                             // formula that refers back to itself recurses without end before the
@@ -265,7 +266,7 @@ namespace SourceGen
                                 // paths is added once only if both paths yield the same object.
                                 if (!KList.Contains(onecell))
                                 {
-                                    if (onecell.Type == CellType.Output)
+                                    if (onecell.Type == CellType.Fun)
                                     {
                                         if (CellReady(onecell, KList, book, CD))
                                         {
@@ -325,7 +326,7 @@ namespace SourceGen
                 {
                     if (aCell.Worksheet + "!" + aCell.Ref == arg.Reference)
                     {
-                        if (aCell.Type == CellType.Input)
+                        if (aCell.Type == CellType.Var)
                         {
                             DoAdd(ref KList, aCell);
                         }
@@ -348,22 +349,22 @@ namespace SourceGen
             // Rewrites "a^b" into a call node Power(a, b): a function-name node plus a bracket
             // node holding a comma node with both operands. Later passes then treat it like any
             // other IntFun.
-            if (trans_Power && aNode.token == ExcelToken.PowerOp && aNode.text == "^")
+            if (trans_Power && aNode.token == PNMult && aNode.text == "^")
             {
                 PNode newnode = new PNode(aNode, "()", 0, aNode.FinishPos - aNode.StartPos);
-                newnode.token = ExcelToken.Comma;
+                newnode.token = PNParam;
                 newnode.Nodes.Add(aNode.Nodes[0]);
                 newnode.Nodes.Add(aNode.Nodes[1]);
 
                 PNode inner = new PNode(aNode, "()", 0, aNode.FinishPos - aNode.StartPos);
-                inner.token = ExcelToken.Ref;
+                inner.token = PNIdent;
                 inner.Nodes.Add(newnode);
 
                 PNode funname = new PNode(aNode, "Power", 0, aNode.FinishPos - aNode.StartPos);
-                funname.token = ExcelToken.Ref;
+                funname.token = PNIdent;
 
                 aNode.Nodes.Clear();
-                aNode.token = ExcelToken.IntFun;
+                aNode.token = PNFunc;
                 aNode.text = "Function";
                 aNode.Nodes.Add(funname);
                 aNode.Nodes.Add(inner);
@@ -371,21 +372,21 @@ namespace SourceGen
 
             }
 
-            if (trans_Colon && aNode.token == ExcelToken.Assign)
+            if (trans_Colon && aNode.token == PNExpression)
             {
                 aNode.text = ":=";
             }
 
             // With trans_Return the assignment node is replaced by its first child, so only the
             // right-hand expression is left to print after "return ".
-            if (trans_Return && aNode.token == ExcelToken.Assign)
+            if (trans_Return && aNode.token == PNExpression)
             {
                 // Later checks in this call and the recursion over children now apply to the child
                 // node, not to the dropped assignment.
                 aNode = aNode.Nodes[0];
             }
 
-            if (aNode.token == ExcelToken.IntFun)
+            if (aNode.token == PNFunc)
             {
 
                 // SUM(x, y) becomes an "+" operator over the argument list, so the flattener
@@ -393,7 +394,7 @@ namespace SourceGen
                 // list.
                 if (trans_Sum && aNode.Nodes[0].text.ToLower() == "sum")
                 {
-                    aNode.token = ExcelToken.Op;
+                    aNode.token = PNAdd;
                     aNode.text = "+";
                     aNode.Nodes = aNode.Nodes[1].Nodes[0].Nodes;
                 }
@@ -440,7 +441,7 @@ namespace SourceGen
                     {
                         // PI() becomes a plain reference "Math.PI"; its child nodes stay, but the
                         // flattener then treats the node as a Ref.
-                        aNode.token = ExcelToken.Ref;
+                        aNode.token = PNIdent;
                         aNode.text = "Math.PI";
                     }
                 }
@@ -451,7 +452,7 @@ namespace SourceGen
                     if (temp == "pi")
                     {
                         aNode.text = "PI";
-                        aNode.token = ExcelToken.Ref;
+                        aNode.token = PNIdent;
                     }
                 }
 
@@ -509,7 +510,7 @@ namespace SourceGen
 
             while (n < aNode.Nodes.Count)
             {
-                if (aNode.Nodes[n].token == ExcelToken.Range)
+                if (aNode.Nodes[n].token == PNCellRange)
                 {
                     PNode range = aNode.Nodes[n];
                     string sheetname = range.Nodes[0].Nodes[0].text;
@@ -545,13 +546,13 @@ namespace SourceGen
                                 if (awork.Name == sheetname)
                                 {
                                     PNode newnode = new PNode(aNode, "Cell", 0, aNode.FinishPos - aNode.StartPos);
-                                    newnode.token = ExcelToken.Cell;
+                                    newnode.token = PNCell;
                                     newnode.Nodes.Add(new PNode(newnode, sheetname, 0, newnode.FinishPos));
-                                    newnode.Nodes.Last().token = ExcelToken.Ref;
+                                    newnode.Nodes.Last().token = PNIdent;
                                     newnode.Nodes.Add(new PNode(newnode, ExcelTools.getColumnNameFromIndex(icol - 1), 0, newnode.FinishPos));
-                                    newnode.Nodes.Last().token = ExcelToken.Ref;
+                                    newnode.Nodes.Last().token = PNIdent;
                                     newnode.Nodes.Add(new PNode(newnode, Convert.ToString(irow), 0, newnode.FinishPos));
-                                    newnode.Nodes.Last().token = ExcelToken.Ref;
+                                    newnode.Nodes.Last().token = PNIdent;
 
                                     aNode.Nodes.Insert(n, newnode);
                                     n++;
@@ -682,7 +683,7 @@ namespace SourceGen
 
             for (int i = 0; i < KList.Count; i++)
             {
-                if (KList[i].Type == CellType.Output)
+                if (KList[i].Type == CellType.Fun)
                 {
                     Body += Gen_VBA_Fun(KList[i], book, CD) + "\n";
                 }
@@ -906,7 +907,7 @@ namespace SourceGen
             // statement.
             for (int i = 0; i < KList.Count - 1; i++)
             {
-                if (KList[i].Type == CellType.Output)
+                if (KList[i].Type == CellType.Fun)
                 {
                     Body += Gen_CS_Fun(KList[i], book, CD) + "\n";
                 }
@@ -996,7 +997,7 @@ namespace SourceGen
             // assignment, so the Outputs record carries it under its own name as a bool.
             for (int i = 0; i < KList.Count; i++)
             {
-                if (KList[i].Type == CellType.Output)
+                if (KList[i].Type == CellType.Fun)
                 {
                     Body += Gen_CS_Fun_Struct(KList[i], book, CD) + "\n";
                 }
@@ -1014,7 +1015,7 @@ namespace SourceGen
             // those whose type is exactly Input.
             foreach (Cell C in KList)
             {
-                if (C.Type != CellType.Output)
+                if (C.Type != CellType.Fun)
                 {
                     Inputs += "public double " + C.Name.Replace(" ", "_") + ";\n";
                 }
@@ -1026,7 +1027,7 @@ namespace SourceGen
                 {
                     break;
                 }
-                if (C.Type == CellType.Output)
+                if (C.Type == CellType.Fun)
                 {
                     Outputs += "public double " + C.Name.Replace(" ", "_") + ";\n";
                 }
@@ -1039,7 +1040,7 @@ namespace SourceGen
                 {
                     break;
                 }
-                if (C.Type == CellType.Input)
+                if (C.Type == CellType.Var)
                 {
                     string temp = ((Range)C.CellRef).Text;
                     if (temp == "") { temp = "0"; }
@@ -1215,7 +1216,7 @@ namespace SourceGen
             // assigned to Method<name>.
             for (int i = 0; i < KList.Count; i++)
             {
-                if (KList[i].Type == CellType.Output)
+                if (KList[i].Type == CellType.Fun)
                 {
                     Body += Gen_Delphi_Fun(KList[i], book, CD) + "\n";
                 }
@@ -1294,7 +1295,7 @@ namespace SourceGen
 
             for (int i = 0; i < KList.Count; i++)
             {
-                if (KList[i].Type == CellType.Output)
+                if (KList[i].Type == CellType.Fun)
                 {
                     Body += Gen_Delphi_Fun_Struct(KList[i], book, CD) + "\n";
                 }
@@ -1308,7 +1309,7 @@ namespace SourceGen
 
             foreach (Cell C in KList)
             {
-                if (C.Type != CellType.Output)
+                if (C.Type != CellType.Fun)
                 {
                     Inputs += C.Name.Replace(" ", "_") + ": double;\n";
                 }
@@ -1319,7 +1320,7 @@ namespace SourceGen
                 {
                     break;
                 }
-                if (C.Type == CellType.Output)
+                if (C.Type == CellType.Fun)
                 {
                     Outputs +=  C.Name.Replace(" ", "_") + ": double;\n";
                 }
@@ -1332,7 +1333,7 @@ namespace SourceGen
                 {
                     break;
                 }
-                if (C.Type == CellType.Input)
+                if (C.Type == CellType.Var)
                 {
                     string temp = ((Range)C.CellRef).Text;
                     if (temp == "") { temp = "0"; }
