@@ -60,10 +60,10 @@ namespace Tests
         public void InitializeFunctionListsEachUsedCellOnceAndDefinesIt()
         {
             cd.Cells[0].Props.Name = "Flow";
-            FunProps props = (FunProps)SecondFunction("=B1*B1+SUM(B2:B4)").Props;
+            FunProps props = (FunProps)SecondFunction("=B1*B1+SUM(B2:C2)").Props;
             CellAnalysis.InitializeFunction(props, book, cd);
 
-            Assert.Equal(new[] { "Flow Sheet1!$B$1", "B2 Sheet1!$B$2", "B3 Sheet1!$B$3", "B4 Sheet1!$B$4" },
+            Assert.Equal(new[] { "Flow Sheet1!$B$1", "B2 Sheet1!$B$2", "C2 Sheet1!$C$2" },
                 props.Arguments.Select(a => a.Name + " " + a.Reference));
             Assert.Equal(new[] { CellType.Var, CellType.Fun, CellType.Fun, CellType.Var }, cd.Cells.Select(c => c.Type).ToArray());
         }
