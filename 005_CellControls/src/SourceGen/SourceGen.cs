@@ -348,7 +348,7 @@ namespace SourceGen
 
             // Rewrites "a^b" into a call node Power(a, b): a function-name node plus a bracket
             // node holding a comma node with both operands. Later passes then treat it like any
-            // other IntFun.
+            // other PNFunc node.
             if (trans_Power && aNode.token == PNMult && aNode.text == "^")
             {
                 PNode newnode = new PNode(aNode, "()", 0, aNode.FinishPos - aNode.StartPos);
@@ -440,7 +440,7 @@ namespace SourceGen
                     if (temp == "pi")
                     {
                         // PI() becomes a plain reference "Math.PI"; its child nodes stay, but the
-                        // flattener then treats the node as a Ref.
+                        // flattener then treats the node as a PNIdent.
                         aNode.token = PNIdent;
                         aNode.text = "Math.PI";
                     }
