@@ -23,6 +23,7 @@ namespace ExcelAddIn1 {
             foreach (Cell cell in CD.Cells)
                 grid.Rows.Add(cell.Name, cell.Type, cell.Worksheet, cell.Ref, cell.Props.Desc, cell.Props.Unit, cell.Props.Symbol);
             Controls.Add(grid);
+            Controls.Add(new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK });
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e) {

@@ -84,7 +84,8 @@ namespace ExcelHost {
                     grid[c, r].Value = sheet.Cells[r + 1, c + 1].Text;
             Excel.Range active = excel.ActiveCell;
             grid.CurrentCell = grid[active.Column - 1, active.Row - 1];
-            status.Text = sheet.Name + "!" + active.get_Address(null, null, Excel.XlReferenceStyle.xlA1, null, null) + "   " + active.Formula;
+            status.Text = sheet.Name + "!" + active.get_Address(null, null, Excel.XlReferenceStyle.xlA1, null, null) + "   " + active.Formula
+                + "   VBA: " + excel.ActiveWorkbook.VBProject.VBComponents.Cast<Microsoft.Vbe.Interop.VBComponent>().Sum(m => m.CodeModule.CountOfLines) + " lines";
             foreach (CheckBox control in tab.Controls.OfType<CheckBox>())
                 control.Checked = (control.Tag as RibbonToggleButton)?.Checked ?? false;
             grid.Invalidate();
