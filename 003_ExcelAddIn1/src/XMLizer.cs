@@ -22,7 +22,7 @@ namespace ExcelAddIn1
             icase.AddItem("M").SetInt((int)aCell.Type);
             if (aCell.Type == CellType.Fun)
             {
-                // This cast holds only because FUN cells carry FunProps.
+                // This cast holds only because Fun cells carry FunProps.
                 FunProps funprops = (FunProps)aCell.Props;
                 icase.AddItem("Formula").SetStr(funprops.Formula);
                 foreach (Argument ag in funprops.Arguments)
