@@ -262,7 +262,7 @@ namespace XMSTools
 
                 // Property
 
-                vCase.NewItem("PanelHeight").GetMM(ref aPanel.Height);
+                vCase.GetItem("PanelHeight").GetMM(ref aPanel.Height);
                 // Files without a "UnitGroup" item fall back to the first unit group of the wall
                 // system. The wall system must therefore have at least one group.
                 if (vCase.ItemExists("UnitGroup"))
@@ -410,7 +410,7 @@ namespace XMSTools
                 // on that same text format.
                 vCase.NewItem("CreatedOn").SetStr(aProject.CreatedOn.ToString());
                 vCase.NewItem("RevisedBy").SetStr(aProject.RevisedBy);
-                vCase.NewItem("RevisedOn").SetStr(aProject.CreatedOn.ToString());
+                vCase.NewItem("RevisedOn").SetStr(aProject.RevisedOn);
                 vCase.NewItem("RevisionNo").SetStr(aProject.RevisionNo);
                 vCase.NewItem("Notes").SetStr(aProject.Notes);
                 vCase.NewItem("TrueScale").SetBool(aProject.TrueScale);
@@ -648,7 +648,7 @@ namespace XMSTools
                 {
                     TUCase vCase = aCase.GetCase("Desc");
 
-                    vCase.NewItem("Description").GetStr(ref aProject.Description);
+                    vCase.GetItem("Description").GetStr(ref aProject.Description);
                     vCase.GetItem("ProjectNo").GetStr(ref aProject.ProjectNo);
                     vCase.GetItem("Client").GetStr(ref aProject.Client);
                     vCase.GetItem("Location").GetStr(ref aProject.Location);
@@ -656,7 +656,7 @@ namespace XMSTools
                     vCase.GetItem("CreatedBy").GetStr(ref aProject.CreatedBy);
                     vCase.GetItem("CreatedOn").GetStr(ref aProject.CreatedOn);
                     vCase.GetItem("RevisedBy").GetStr(ref aProject.RevisedBy);
-                    vCase.GetItem("RevisedOn").GetStr(ref aProject.CreatedOn);
+                    vCase.GetItem("RevisedOn").GetStr(ref aProject.RevisedOn);
                     vCase.GetItem("RevisionNo").GetStr(ref aProject.RevisionNo);
                     vCase.GetItem("Notes").GetStr(ref aProject.Notes);
                     vCase.GetItem("TrueScale").GetBool(ref aProject.TrueScale);

@@ -302,14 +302,11 @@ namespace XMSTools
 
             TUCase FactCase = aCase.GetCase("Factors");
 
-            for (int i = 0; i < FactCase.CCount; i++)
+            // Each factor was stored as an item named after it, holding its value; Min and Max are
+            // not stored and come back as 0.
+            foreach (TUItem FactItem in FactCase.Items)
             {
-                // Adds a blank Factor for each stored factor beyond those the new Grid already
-                // has.
-                if (i > Result.Factors.Count - 1)
-                    Result.Factors.Add(new ElvaTec.Factor());
-                ElvaTec.Factor CurrentFactor = Result.Factors[i];
-                FactCase.GetItem(Result.Factors[i].Name).GetDec();
+                Result.Factors.Add(new ElvaTec.Factor(FactItem.Name, 0, FactItem.GetDec(), 0));
             }
 
             Result.ConnU = SetFormulaCase(aCase.GetCase("ConnData"));
