@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 
 namespace uXMS
 {
@@ -51,6 +52,7 @@ namespace uXMS
         public TXms()
         {
             Root = new TXNode(this, null);
+            Root.Name = "";
             Memory = new TMemoryStore();
             TempFile = new TFileStore();
             Datafile = new TFileStore();
@@ -283,9 +285,28 @@ namespace uXMS
             { }
         }
 
+        /// <summary>
+        /// Reads back what SaveXML writes into an emptied tree; every value comes back as a string.
+        /// </summary>
         public void LoadXML(string AFilename)
         {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(AFilename);
+            Clear();
+            LoadXML_LoadNode(Root, doc.DocumentElement);
+        }
 
+        public void LoadXML_LoadNode(TXNode ANode, XmlElement AElement)
+        {
+            ANode.Name = AElement.GetAttribute("Id");
+            foreach (XmlElement item in AElement.SelectNodes("I"))
+            {
+                ANode.NewItem(item.GetAttribute("Id")).SetString(item.GetAttribute("Val"));
+            }
+            foreach (XmlElement node in AElement.SelectNodes("N"))
+            {
+                LoadXML_LoadNode(ANode.NewNode(""), node);
+            }
         }
 
         /// <summary>
@@ -337,20 +358,38 @@ namespace uXMS
 
         public void Clear()
         {
+            Root.Clear();
+            StreamLib.Streams.Clear();
+            Memory.Reset();
+            Memory.Initialize();
         }
 
         public void Close()
         {
+            Clear();
+            Datafile.FreeStream();
+            TempFile.FreeStream();
+            Memory.FreeStream();
         }
 
         public string Statistics()
         {
-            return null;
+            int nodes = 0, items = 0;
+            void Count(TXNode ANode)
+            {
+                nodes += ANode.NodeCount();
+                items += ANode.ItemCount();
+                ANode.Nodes.ForEach(Count);
+            }
+            long Size(TDataStore AStore) => AStore.Active ? AStore.Stream.Length : 0;
+            Count(Root);
+            return "Nodes: " + nodes + ", Items: " + items + ", Streams: " + StreamCount() + ", Memory: " + Size(Memory)
+                + " bytes, Temp: " + Size(TempFile) + " bytes, Data: " + Size(Datafile) + " bytes";
         }
 
         public int StreamCount()
         {
-            return 0;
+            return StreamLib.Streams.Count;
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace uXMS
             FileStream fout = new FileStream(AOutFile, FileMode.Create);
             try
             {
-                ReadStream(GetStreamIndexById(FID), fout);
+                ReadStream(Host.GetStreamIndexById(FID), fout);
             }
             finally
             {
@@ -155,10 +155,10 @@ namespace uXMS
         }
         public void ReadStream(Int32 Index, Stream AStream)
         {
-            TFileStore Stream;
+            TDataStore Stream;
             if (Streams[Index].Temp)
             {
-                Stream = (TFileStore)Host.TempFile;
+                Stream = Host.TempFile;
             }
             else
             {
@@ -294,7 +294,7 @@ namespace uXMS
             Int32 Result = -1;
             try
             {
-                this.Host.StreamLib.AddStream("", "", "", AStream, Offset, Length);
+                this.Host.AddStream("", "", "", AStream, Offset, Length);
                 this.SetInteger(this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].ID);
                 Result = this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].ID;
                 this.DType = XType.XStream;
@@ -636,7 +636,7 @@ namespace uXMS
             TXStream Result = null;
             try
             {
-                Result = this.Host.StreamLib.GetStreamById(this.GetStreamID());
+                Result = this.Host.GetStreamById(this.GetStreamID());
             }
             catch (Exception e)
             {
@@ -883,14 +883,41 @@ namespace uXMS
         /// </summary>
         public void LoadIni(String IniFile)
         {
-
+            NodeBuffer.NodeBuffer Ini = new NodeBuffer.NodeBuffer();
+            Ini.LoadIniFile(IniFile);
+            foreach (var Section in Ini.Root.Children)
+            {
+                TXNode Node = GetNode(Section.Name);
+                foreach (var Entry in Section.Children)
+                {
+                    Node.GetItem(Entry.Name).SetString(Entry.Value);
+                }
+            }
         }
         /// <summary>
         /// Save Node as an Ini File
         /// </summary>
         public Boolean SaveIni(String IniFile)
         {
-            return false;
+            Boolean Result = false;
+            try
+            {
+                NodeBuffer.NodeBuffer Ini = new NodeBuffer.NodeBuffer();
+                Ini.WriteMode();
+                foreach (TXNode Node in Nodes)
+                {
+                    foreach (TXItem Item in Node.Items)
+                    {
+                        Ini.setData(Node.Name, Item.Name, Item.GetString());
+                    }
+                }
+                Result = Ini.SaveIniFile(IniFile);
+            }
+            catch (Exception e)
+            {
+
+            }
+            return Result;
         }
         /// <summary>
         /// Get the Count of Nodes
