@@ -84,6 +84,7 @@ namespace Tests
         {
             TXms xms = new TXms();
             xms.PrepareMemory();
+            xms.Root.NewItem("first").SetFile(WriteFile("first.txt", "first"));
             string file = WriteFile("data.txt", "embedded");
             TXItem item = xms.Root.NewItem("f");
             int id = item.SetFile(file);
