@@ -84,7 +84,7 @@ namespace Tests
         {
             Assert.Equal("public bool MethodB3(double B1, double B2, double B3)\n{\n" +
                 "//Variable: B1 = 3 - Sheet1!B1 \n//Function: B2 = 6 - \nB2 = B1*2;\n\n" +
-                "//RETURN: B3 = 9 - \nreturn inlineIf(B2==6, B1+B2, Power(B1, 2))*Math.PI+Math.Sin(B1);\n\n}\n\n" +
+                "//RETURN: B3 = 9 - \nreturn inlineIf(B2==6, (B1+B2), Power(B1, 2))*Math.PI+Math.Sin(B1);\n\n}\n\n" +
                 "public bool test_MethodB3()\n{\n return MethodB3(3, 6, 9);\n}\n\n",
                 SourceGen.SourceGen.Gen_CSharp(SecondFunction(Formula), book, cd));
         }
@@ -96,7 +96,7 @@ namespace Tests
                 "public struct MethodB3_Outputs\n{       \n    public double B2;\npublic bool B3;\n\n}\n\n" +
                 "public MethodB3_Outputs MethodB3(MethodB3_Inputs input)\n{\n MethodB3_Outputs output = new MethodB3_Outputs();\n" +
                 "//Variable: B1 = 3 - Sheet1!B1 \n//Function: B2 = 6 - Sheet1!B2 \noutput.B2 = B1*2;\n\n" +
-                "//Function: B3 = 9 - Sheet1!B3 \noutput.B3 = inlineIf(B2==6, B1+B2, Power(B1, 2))*Math.PI+Math.Sin(B1);\n\n\nreturn output;\n}\n\n" +
+                "//Function: B3 = 9 - Sheet1!B3 \noutput.B3 = inlineIf(B2==6, (B1+B2), Power(B1, 2))*Math.PI+Math.Sin(B1);\n\n\nreturn output;\n}\n\n" +
                 "public bool test_MethodB3()\n{\nMethodB3_Inputs input = new MethodB3_Inputs();\ninput.B1 = 3;\n\n  return  MethodB3(input).B3==9;\n}\n\n",
                 SourceGen.SourceGen.Gen_CSharp_Struct(SecondFunction(Formula), book, cd));
         }
@@ -106,7 +106,7 @@ namespace Tests
         {
             Assert.Equal("function MethodB3(B1, B2, B3 :double) : boolean;\nbegin\n" +
                 "//Variable: B1 = 3 - Sheet1!B1 \n//Function: B2 = 6 - \nB2 := B1*2;\n\n" +
-                "//Function: MethodB3 = 9 - \nMethodB3 := inlineIf(B2=6, B1+B2, Power(B1, 2))*PI+SIN(B1);\n\n\nend;\n\n" +
+                "//Function: MethodB3 = 9 - \nMethodB3 := inlineIf(B2=6, (B1+B2), Power(B1, 2))*PI+SIN(B1);\n\n\nend;\n\n" +
                 "function test_MethodB3():boolean;\nbegin\n result:= MethodB3(3, 6, 9);\nend;\n\n",
                 SourceGen.SourceGen.Gen_Delphi(SecondFunction(Formula), book, cd));
         }
@@ -117,7 +117,7 @@ namespace Tests
             Assert.Equal("MethodB3_Inputs = record\n     B1: double;\n\n end;\nMethodB3_Outputs = record\n    B2: double;\nB3:boolean;\n\nend;\n\n" +
                 "function MethodB3(input:MethodB3_Inputs) : MethodB3_Outputs;\nvar\noutput:MethodB3_Outputs;\nbegin\n" +
                 "//Variable: B1 = 3 - Sheet1!B1 \n//Function: B2 = 6 - Sheet1!B2 \noutput.B2 := B1*2;\n\n" +
-                "//Function: B3 = 9 - Sheet1!B3 \noutput.B3 := inlineIf(B2=6, B1+B2, Power(B1, 2))*PI+SIN(B1);\n\n\n result:=output;\nend;\n\n" +
+                "//Function: B3 = 9 - Sheet1!B3 \noutput.B3 := inlineIf(B2=6, (B1+B2), Power(B1, 2))*PI+SIN(B1);\n\n\n result:=output;\nend;\n\n" +
                 "function test_MethodB3():boolean;\nvar\ninput:MethodB3_Inputs;\nbegin\n\ninput.B1 := 3;\n\n  result:=MethodB3(input).B3=9;\nend;\n\n",
                 SourceGen.SourceGen.Gen_Delphi_Struct(SecondFunction(Formula), book, cd));
         }

@@ -39,9 +39,9 @@ namespace ExcelParser
         /// trees.
         /// </summary>
         private const string Match_Expr = "(.+)\\s(and|or)\\s(.+)";
-        private const string Match_Rela = "(.+)(\\<\\=|\\!\\=|\\>\\=)(.+)";
+        private const string Match_Rela = "(.+)(\\<\\=|\\!\\=|\\>\\=|\\<\\>)(.+)";
         private const string Match_Rela2 = "(.+)(\\:\\=|\\=|\\<|\\>)(.+)";
-        private const string Match_Add = "(.+)(\\+|\\-)(.+)";
+        private const string Match_Add = "(.*[^\\*\\/\\^\\+\\-\\s]\\s*)(\\+|\\-)(.+)";
         private const string Match_Mult = "(.+)(\\*|\\/|mod)(.+)";
         private const string Match_Pow = "(.+)(\\^)(.+)";
         private const string Match_Unary = "(\\+|\\-)(.+)";
@@ -56,9 +56,9 @@ namespace ExcelParser
         private const string Match_Func = "([a-zA-Z_]+)(\\w)*(\\@\\@)(\\d+)";
         private const string Match_Param = "^([^,]*),(.*)";
         private const string Match_Range = "(.*)invalid(.*)";
-        private const string Match_Cell = "(\\w*)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)";
+        private const string Match_Cell = "(\\w*(?=\\!)|)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)";
         private const string Match_TableCell = "(\\w*)(\\!?)\\[+(\\@?)(\\w*)]+";
-        private const string Match_CellRange = "(\\w*)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)\\:(\\w*)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)";
+        private const string Match_CellRange = "(\\w*(?=\\!)|)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)\\:(\\w*(?=\\!)|)(\\!?)(\\$?)([a-zA-Z]+)(\\$?)([0-9]+)";
         private const string Match_Ident = "([a-zA-Z_]+)(\\d*)";
         private const string Match_Float = "^[0-9]+\\.[0-9]*[eE]?[\\-]?[0-9]+";
         private const string Match_Int = "^[0-9]+";
@@ -204,7 +204,7 @@ namespace ExcelParser
                     aNode.token = PNCellRange;
                     // The end of each sub-cell uses group 5 or group 12. Group 5 is the optional
                     // "$" before the row of the first cell.
-                    aNode.Nodes.Add(new PNode(aNode, match.Groups[4].Value + match.Groups[6].Value, match.Groups[4].Index, match.Groups[5].Index + match.Groups[5].Length));
+                    aNode.Nodes.Add(new PNode(aNode, match.Groups[1].Value + match.Groups[2].Value + match.Groups[4].Value + match.Groups[6].Value, match.Groups[1].Index, match.Groups[5].Index + match.Groups[5].Length));
                     aNode.Nodes.Add(new PNode(aNode, match.Groups[10].Value + match.Groups[12].Value, match.Groups[10].Index, match.Groups[12].Index + match.Groups[12].Length));
                     ParseCell(aNode.Nodes[0]);
                     ParseCell(aNode.Nodes[1]);

@@ -92,13 +92,14 @@ namespace ExcelParser
                     case ExcelParser.PNIdent: Text = (Node.text); break;
                     case ExcelParser.PNFunc:
                         // A PNParam argument list already supplies its own brackets through
-                        // VBPrefixNode, so brackets are only added around a single argument.
+                        // VBPrefixNode, so brackets are only added around a single argument or
+                        // around the cells a single range argument was expanded into.
                         if (Node.Nodes[1].Nodes[0].token == ExcelParser.PNParam) 
                             Text = (VBExpression(Node.Nodes[0], CellHandler) +
                            VBExpression(Node.Nodes[1].Nodes[0], CellHandler));
                         else 
                             Text = (VBExpression(Node.Nodes[0], CellHandler) + "(" +
-                            VBExpression(Node.Nodes[1].Nodes[0], CellHandler) + ")");
+                            VBInfixNode(Node.Nodes[1], ", ", CellHandler) + ")");
                         break;
                     case ExcelParser.PNBracket2: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;
                     case ExcelParser.PNRange: Text = (VBPrefixNode(Node, "", ", ", CellHandler)); break;

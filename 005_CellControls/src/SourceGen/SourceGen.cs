@@ -389,14 +389,17 @@ namespace SourceGen
             if (aNode.token == PNFunc)
             {
 
-                // SUM(x, y) becomes an "+" operator over the argument list, so the flattener
-                // prints "x + y". This needs the call shape name, then brackets, then the comma
-                // list.
+                // SUM(x, y) becomes a bracket around an "+" operator over the argument list, or
+                // over a single range's cells, so the flattener prints "(x+y)". This needs the
+                // call shape name, then brackets, then the comma list or the range.
                 if (trans_Sum && aNode.Nodes[0].text.ToLower() == "sum")
                 {
-                    aNode.token = PNAdd;
-                    aNode.text = "+";
-                    aNode.Nodes = aNode.Nodes[1].Nodes[0].Nodes;
+                    PNode sum = new PNode(aNode, "+", 0, aNode.FinishPos - aNode.StartPos);
+                    sum.token = PNAdd;
+                    sum.Nodes = aNode.Nodes[1].Nodes[0].token == PNCellRange ? aNode.Nodes[1].Nodes : aNode.Nodes[1].Nodes[0].Nodes;
+                    aNode.token = PNBracket2;
+                    aNode.text = "()";
+                    aNode.Nodes = new List<PNode> { sum };
                 }
 
                 if (trans_Math)
@@ -603,6 +606,7 @@ namespace SourceGen
             string Body = "";
 
 
+            trans_Sum = true;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
             node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
@@ -622,6 +626,7 @@ namespace SourceGen
         {
             string Body = "";
 
+            trans_Sum = true;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
             node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
