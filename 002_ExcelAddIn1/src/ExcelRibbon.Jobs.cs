@@ -26,10 +26,6 @@ namespace ExcelAddIn1 {
             }
         }
 
-        static string Address(Excel.Range ARange) {
-            return ARange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value);
-        }
-
         void Worksheet1_SelectionChange(object Sh, Excel.Range Target) {
             cellRun = true;
             Cell cell = CD.GetCell(Target);
@@ -94,11 +90,7 @@ namespace ExcelAddIn1 {
                 System.Windows.Forms.MessageBox.Show("The active cell is not a defined function.");
                 return;
             }
-            ShowCode(generator(cell, book, CD));
-        }
-
-        static void ShowCode(string code) {
-            SourceGen.Generation.ShowCode(code);
+            SourceGen.Generation.ShowCode(generator(cell, book, CD));
         }
 
         private void button11_Click(object sender, RibbonControlEventArgs e) {
@@ -123,7 +115,7 @@ namespace ExcelAddIn1 {
 
         private void button2_Click_1(object sender, RibbonControlEventArgs e) {
             book = Globals.ThisAddIn.Application.ActiveWorkbook;
-            ShowCode(SourceGen.SourceGen.Gen_CSharp_All(book, CD));
+            SourceGen.Generation.ShowCode(SourceGen.SourceGen.Gen_CSharp_All(book, CD));
         }
 
         /// <summary>
@@ -131,7 +123,7 @@ namespace ExcelAddIn1 {
         /// </summary>
         void showVis(bool push, Excel.Range ARange) {
             if (push) {
-                CellStack.Push(Address(ARange));
+                CellStack.Push(ARange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value));
                 SheetStack.Push(ARange.Worksheet.Name);
             }
             ActiveRange = ARange;
