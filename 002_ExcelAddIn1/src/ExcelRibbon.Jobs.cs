@@ -119,11 +119,13 @@ namespace ExcelAddIn1 {
         }
 
         /// <summary>
-        /// Analyze Cell's view of ARange; push records the cell on the navigation stacks.
+        /// Analyze Cell's view of ARange; push records the cell on the navigation stacks unless it
+        /// is already on top of them, as after Back or a click in the view selects it.
         /// </summary>
         void showVis(bool push, Excel.Range ARange) {
-            if (push) {
-                CellStack.Push(ARange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value));
+            string address = ARange.get_Address(Missing.Value, Missing.Value, Excel.XlReferenceStyle.xlA1, Missing.Value, Missing.Value);
+            if (push && !(CellStack.Count > 0 && CellStack.Peek() == address && SheetStack.Peek() == ARange.Worksheet.Name)) {
+                CellStack.Push(address);
                 SheetStack.Push(ARange.Worksheet.Name);
             }
             ActiveRange = ARange;

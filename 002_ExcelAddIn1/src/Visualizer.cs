@@ -17,6 +17,8 @@ namespace ExcelAddIn1 {
             elementHost1 = new ElementHost { Dock = DockStyle.Fill, Child = new Visual() };
             Controls.Add(elementHost1);
             Controls.Add(treeView1);
+            // Closing the window discards it, so the next Analyze Cell opens a new one.
+            FormClosed += (sender, e) => ExcelRibbon.visactive = false;
         }
     }
 }

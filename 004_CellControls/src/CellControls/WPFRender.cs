@@ -120,7 +120,7 @@ namespace CellControls {
 					pc = new PCBrackets();
 					// Mode false is used only when this node is the second child of a root node;
 					// every other position uses true.
-					if (aNode.Parent.Parent == null && aNode.Parent.Nodes[1] == aNode) {
+					if (aNode.Parent.Parent == null && aNode.Parent.Nodes.IndexOf(aNode) == 1) {
 						(pc as PCBrackets).ParseBrack(aNode,false);
 					} else {
 						(pc as PCBrackets).ParseBrack(aNode,true);
