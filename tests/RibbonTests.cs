@@ -143,6 +143,38 @@ namespace Tests
             Assert.Single(book.VBProject.VBComponents.Cast<VBComponent>());
         }
 
+        [Fact]
+        public void Closing_Objects_writes_the_definitions_into_Module1_with_quotes_doubled()
+        {
+            Click("B1", "Variable");
+            Click("B2", "Function");
+            Forms.Timer timer = new Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) => {
+                Forms.Form objects = Forms.Application.OpenForms.Cast<Forms.Form>().SingleOrDefault(f => f.Text == "Objects");
+                if (objects == null)
+                    return;
+                Forms.DataGridView grid = objects.Controls.OfType<Forms.DataGridView>().Single();
+                grid.Rows.Cast<Forms.DataGridViewRow>().Single(r => (string)r.Cells[3].Value == "$B$1").Cells[4].Value = "Width \"w\"";
+                objects.Close();
+            };
+            timer.Start();
+            Control("Objects").PerformClick();
+            timer.Dispose();
+            CodeModule module = book.VBProject.VBComponents.Cast<VBComponent>().Single().CodeModule;
+            Assert.Contains("ArgDesc1(1) = \"Width \"\"w\"\" (), \"", module.get_Lines(1, module.CountOfLines));
+        }
+
+        [Fact]
+        public void A_cell_node_takes_the_cells_value_as_text()
+        {
+            book.ActiveSheet.get_Range("C1").Value = "abc";
+            ExcelParser.PNode cell = ExcelParser.ExcelParser.ParseText("=C1");
+            while (cell.token != ExcelParser.ExcelParser.PNCell)
+                cell = cell.Nodes[0];
+            WPFRender.InitCell(cell);
+            Assert.Equal(new[] { "Sheet1", "abc", "Cell" }, new[] { cell.Nodes[0].text, cell.Nodes[3].text, cell.Nodes[4].text });
+        }
+
         [Theory]
         [InlineData("Visual Basic", "Function MethodB2(B1, B2)")]
         [InlineData("C# Method", "public bool MethodB2(double B1, double B2)")]

@@ -214,9 +214,8 @@ namespace ExcelAddIn1 {
             }
             Excel.Range ARange = ExcelRibbon.sheet.get_Range(aNode.Nodes[1].text + aNode.Nodes[2].text);
             string type = "Cell";
-            // The cell value is unboxed as a double, so a cell holding text or nothing makes this
-            // cast throw.
-            string newEQ = ((double)ARange.Value).ToString();
+            // A cell holding text or nothing gives that text or "".
+            string newEQ = Convert.ToString(ARange.Value);
             // Nodes[0] to Nodes[2] were already read above, so Count is at least 3 and an Add
             // lands at the right index; on a repeat call the existing nodes are overwritten rather
             // than appended.
@@ -306,6 +305,9 @@ namespace ExcelAddIn1 {
             // A new analysis starts a fresh navigation history.
             CellStack.Clear();
             SheetStack.Clear();
+            // Removed first, so a second Analyze Cell does not run the handlers twice.
+            WPFRender.CellClicked -= CellClicked;
+            WPFRender.ControlClicked -= ControlClicked;
             WPFRender.CellClicked += new WPFRender.CellClick(CellClicked);
             WPFRender.ControlClicked += new WPFRender.ControlClick(ControlClicked);
             showVis(true, Globals.ThisAddIn.Application.ActiveCell);
@@ -447,9 +449,9 @@ namespace ExcelAddIn1 {
                             foreach (Cell itemarg in CD.Cells) {
                                 // An argument's text comes from the cell definition whose
                                 // "Sheet!Ref" equals the argument's reference, written as "desc
-                                // (unit), symbol".
+                                // (unit), symbol" with each quote doubled.
                                 if ((itemarg.Type == CellType.Var) && (itemarg.Worksheet + "!" + itemarg.Ref == argument.Reference)) {
-                                    defs += itemarg.Props.Desc + " (" + itemarg.Props.Unit + "), " + itemarg.Props.Symbol + "\"\n";
+                                    defs += (itemarg.Props.Desc + " (" + itemarg.Props.Unit + "), " + itemarg.Props.Symbol).Replace("\"", "\"\"") + "\"\n";
                                     gotit = true;
                                 }
 
@@ -458,13 +460,13 @@ namespace ExcelAddIn1 {
                             // for a function "Net Flow" with an unmatched argument B this emits
                             // ArgDesc1(2) = "B".
                             if (gotit == false)
-                                defs += argument.Name + "\"\n";
+                                defs += argument.Name.Replace("\"", "\"\"") + "\"\n";
 
                             argnum++;
                         }
                         // Spaces in the function name become underscores, "Net Flow" giving
                         // "Net_Flow"; the category is always "1".
-                        defs += "DescribeFunction \"" + item.Props.Name.Replace(' ', '_') + "\", \"" + item.Props.Desc + "\", \"1\", ArgDesc" + Convert.ToString(funcnum) + "\n";
+                        defs += "DescribeFunction \"" + item.Props.Name.Replace(' ', '_') + "\", \"" + item.Props.Desc.Replace("\"", "\"\"") + "\", \"1\", ArgDesc" + Convert.ToString(funcnum) + "\n";
                         funcnum++;
                     }
                 }
