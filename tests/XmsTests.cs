@@ -49,10 +49,12 @@ namespace Tests
             TXNode files = xms.Root.NewNode("Files");
             files.NewItem("a").SetFile(WriteFile("a.txt", "first file"));
             files.NewItem("b").SetFile(WriteFile("b.txt", new string('b', 5000)));
+            long memory = xms.Memory.Stream.Length;
             xms.Save(box);
 
             TXms loaded = new TXms();
             loaded.Load(box);
+            Assert.Equal(memory, loaded.Memory.Stream.Length);
             TXNode values = loaded.Root.GetNode("Values");
             Assert.Equal(-42, values.GetItem("I").GetInteger());
             Assert.Equal(1L << 40, values.GetItem("L").GetInt64());
@@ -77,6 +79,48 @@ namespace Tests
             Assert.Equal("third", ReadStream(againFiles.GetItem("c")));
             Assert.Equal(3, again.StreamCount());
             again.Close();
+        }
+
+        [Fact]
+        public void SaveAndLoadReportAnUnwritableOrMissingFile()
+        {
+            string missing = Path.Combine(dir, "missing", "box.xms");
+            TXms xms = new TXms();
+            xms.PrepareMemory();
+            xms.Root.NewItem("S").SetString("text");
+            Assert.Throws<DirectoryNotFoundException>(() => xms.Save(missing));
+            Assert.Throws<DirectoryNotFoundException>(() => new TXms().Load(missing));
+        }
+
+        [Fact]
+        public void SetStreamStoresTheGivenRangeWhereverTheSourceStands()
+        {
+            TXms xms = new TXms();
+            xms.PrepareMemory();
+            MemoryStream source = new MemoryStream();
+            source.Write(Encoding.UTF8.GetBytes("hello"), 0, 5);
+            TXItem whole = xms.Root.NewItem("whole");
+            whole.SetStream(source, 0, source.Length);
+            TXItem part = xms.Root.NewItem("part");
+            part.SetStream(source, 1, 3);
+
+            Assert.Equal("hello", ReadStream(whole));
+            Assert.Equal("ell", ReadStream(part));
+        }
+
+        [Fact]
+        public void GetDoubleAndGetInt64KeepFractionsAndWideValues()
+        {
+            TXms xms = new TXms();
+            xms.PrepareMemory();
+            TXItem text = xms.Root.NewItem("S");
+            text.SetString(2.5.ToString());
+            Assert.Equal(2.5, text.GetDouble());
+            text.SetString("5000000000");
+            Assert.Equal(5000000000L, text.GetInt64());
+            TXItem wide = xms.Root.NewItem("L");
+            wide.Set64(5000000000L);
+            Assert.Equal(5000000000.0, wide.GetDouble());
         }
 
         [Fact]
@@ -112,6 +156,7 @@ namespace Tests
             outer.NewItem("D").SetDouble(1.5);
             outer.NewNode("Inner").NewItem("S").SetString("deep");
             outer.NewNode("Empty");
+            outer.NewNode("a&b").NewItem("<q>").SetString("say \"x\" & 'y'");
             string xml = Path.Combine(dir, "tree.xml");
             xms.SaveXML(xml);
 
@@ -124,8 +169,9 @@ namespace Tests
             Assert.Equal(XType.XString, back.GetItem("N").DType);
             Assert.Equal("7", back.GetItem("N").GetString());
             Assert.Equal(1.5.ToString(), back.GetItem("D").GetString());
-            Assert.Equal(new[] { "Inner", "Empty" }, back.Nodes.ConvertAll(n => n.Name));
+            Assert.Equal(new[] { "Inner", "Empty", "a&b" }, back.Nodes.ConvertAll(n => n.Name));
             Assert.Equal("deep", back.GetNode("Inner").GetItem("S").GetString());
+            Assert.Equal("say \"x\" & 'y'", back.GetNode("a&b").GetItem("<q>").GetString());
         }
 
         [Fact]

@@ -99,8 +99,9 @@ namespace uXMS
         /// </summary>
         public long CopyFrom(Stream Source, long Ct)
         {
+            long start = Stream.Position;
             CopyStream(Source, Stream, Ct);
-            return Ct;
+            return Stream.Position - start;
         }
         /// <summary>
         /// Compile the Store
@@ -113,8 +114,8 @@ namespace uXMS
         /// </summary>
         public TXIndex Write(Stream AStream, TXIndex AIndex)
         {
-            long len = (int)(AStream.Length);
-            long l = CopyFrom(AStream, len);
+            AStream.Position = AIndex.Offset;
+            long l = CopyFrom(AStream, AIndex.Length);
             return (new TXIndex() {Length = l, Offset = Stream.Position - l });
         }
         /// <summary>

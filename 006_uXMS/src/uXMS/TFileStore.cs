@@ -20,26 +20,19 @@ namespace uXMS
         /// </summary>
         public void CreateFile(String Filename, FileMode Mode)
         {
-            try
+            if (Active)
             {
-                if (Active)
-                {
-                    FreeStream();
-                }
-                if (Mode== FileMode.Create)
-                {
-                    if (File.Exists(Filename))
-                    {
-                        File.Delete(Filename);
-                    }
-                }
-                Stream = new FileStream(Filename, Mode);
-                Active = true;
+                FreeStream();
             }
-            catch (Exception e)
+            if (Mode== FileMode.Create)
             {
-                
+                if (File.Exists(Filename))
+                {
+                    File.Delete(Filename);
+                }
             }
+            Stream = new FileStream(Filename, Mode);
+            Active = true;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Xml;
 
 namespace uXMS
@@ -65,18 +66,19 @@ namespace uXMS
         }
 
         /// <summary>
-        /// Stages added files in memory instead of on disk. TempFilename is set to "m" so Save
-        /// still has a name to pass to File.Delete.
+        /// Stages added files in memory instead of on disk. TempFilename is left empty, so Save has
+        /// no file to delete.
         /// </summary>
         public void PrepareMemory()
         {
             if (CanEdit)
             {
                 Clear();
+                TempFile.Reset();
                 try
                 {
                     TempFile = new TMemoryStore();
-                    TempFilename = "m";
+                    TempFilename = "";
                 }
                 finally
                 {
@@ -96,6 +98,7 @@ namespace uXMS
             if (CanEdit)
             {
                 Clear();
+                TempFile.Reset();
                 // With an empty name no temporary store is opened, so CanAdd stays false and the
                 // tree can be saved but no files can be embedded.
                 if (ATempFilename != "")
@@ -151,13 +154,7 @@ namespace uXMS
             TempFile.Reset();
             Memory.Reset();
 
-            try
-            {
-                Datafile.CreateFile(AFilename, FileMode.Open);
-            }
-            catch (Exception)
-            {
-            }
+            Datafile.CreateFile(AFilename, FileMode.Open);
 
             Root.Clear();
             Root.ReadInfo(Datafile);
@@ -165,7 +162,7 @@ namespace uXMS
             // starts at 1000 - 8 - 100 = 892.
             Datafile.Stream.Position = Datafile.Stream.Length - 8;
             MemoryBlock.Offset = Datafile.Stream.Length - 8 - Datafile.ReadInt64();
-            MemoryBlock.Length = Datafile.Stream.Length - MemoryBlock.Offset;
+            MemoryBlock.Length = Datafile.Stream.Length - 8 - MemoryBlock.Offset;
 
             // ReadInt64 moves Position forward past the 8-byte field, so Position equals
             // MemoryBlock.Offset again when it is used on the next line.
@@ -271,9 +268,10 @@ namespace uXMS
                         TempFile.Stream.SetLength(0);
                     TempFile.FreeStream();
 
-                    // The temporary file is removed after its data has been copied into the
-                    // container. CanTree and CanAdd are then cleared.
-                    File.Delete(TempFilename);
+                    // The temporary file, if any, is removed after its data has been copied into
+                    // the container. CanTree and CanAdd are then cleared.
+                    if (!String.IsNullOrEmpty(TempFilename))
+                        File.Delete(TempFilename);
                     TempFilename = "";
 
                     CanEdit = true;
@@ -282,7 +280,10 @@ namespace uXMS
                 }
             }
             catch (Exception)
-            { }
+            {
+                Datafile.FreeStream();
+                throw;
+            }
         }
 
         /// <summary>
@@ -311,8 +312,7 @@ namespace uXMS
 
         /// <summary>
         /// Writes one node as an N element with its item and child counts. It emits a self-closing
-        /// tag when the node has neither items nor children. Names and values are written as they
-        /// are, without XML escaping.
+        /// tag when the node has neither items nor children. Names and values are XML-escaped.
         /// </summary>
         public void SaveXML_SaveNode(TXNode ANode, string tab, StreamWriter sb)
         {
@@ -321,7 +321,7 @@ namespace uXMS
                 // An empty name is replaced on the node itself, not only in the output.
                 ANode.Name = "NoName";
             }
-            sb.Write("\n" + tab + "<N Id=\"" + ANode.Name + "\" ICt=\"" + ANode.Items.Count.ToString() + "\" NCt=\"" + ANode.Nodes.Count() + "\"");
+            sb.Write("\n" + tab + "<N Id=\"" + SecurityElement.Escape(ANode.Name) + "\" ICt=\"" + ANode.Items.Count.ToString() + "\" NCt=\"" + ANode.Nodes.Count() + "\"");
             if ((ANode.ItemCount() == 0) && (ANode.NodeCount() == 0))
             {
                 sb.Write(" />");
@@ -334,7 +334,7 @@ namespace uXMS
 
             for (int i = 0; i < ANode.Items.Count; ++i)
             {
-                sb.Write("\n" + tab + "\t<I Id=\"" + ANode.Items[i].Name + "\" Val=\"" + ANode.Items[i].GetString() + "\"/>");
+                sb.Write("\n" + tab + "\t<I Id=\"" + SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + SecurityElement.Escape(ANode.Items[i].GetString()) + "\"/>");
             }
             for (int i = 0; i < ANode.Nodes.Count; ++i)
             {
@@ -350,10 +350,16 @@ namespace uXMS
         public void SaveXML(string AFilename)
         {
             StreamWriter sw = new StreamWriter(AFilename);
-            sw.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            try
+            {
+                sw.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
 
-            SaveXML_SaveNode(Root, "", sw);
-            sw.Close();
+                SaveXML_SaveNode(Root, "", sw);
+            }
+            finally
+            {
+                sw.Close();
+            }
         }
 
         public void Clear()
@@ -419,7 +425,7 @@ namespace uXMS
                 TXIndex indx = new TXIndex();
                 indx.Offset = AOffset;
                 indx.Length = ALen;
-                TempFile.Write(AStream, indx);
+                temp.Index.Length = TempFile.Write(AStream, indx).Length;
             }
             return result;
         }
@@ -432,7 +438,7 @@ namespace uXMS
             int result = -1;
             if (CanAdd)
             {
-                FileStream stream = new FileStream(AFilename, FileMode.Open);
+                FileStream stream = new FileStream(AFilename, FileMode.Open, FileAccess.Read);
 
                 try
                 {

@@ -312,7 +312,7 @@ namespace uXMS
             Stream Gile = null;
             try
             {
-                Gile = new FileStream(Filename, FileMode.Open);
+                Gile = new FileStream(Filename, FileMode.Open, FileAccess.Read);
                 Result = this.SetStream(Gile, 0, Gile.Length);
                 this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Name = Path.GetFileName(Filename);
                 this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Filename = this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Name;
@@ -500,7 +500,7 @@ namespace uXMS
                         Result = this.GetInteger();
                         break;
                     case XType.XString:
-                        Result = Convert.ToInt32(this.GetString());
+                        Result = Convert.ToInt64(this.GetString());
                         break;
                     case XType.XDouble:
                         Result = (long)(Math.Round(this.GetDouble()));
@@ -565,13 +565,13 @@ namespace uXMS
                         Result = 0;
                         break;
                     case XType.X64:
-                        Result = (Int32)this.GetInt64();
+                        Result = this.GetInt64();
                         break;
                     case XType.XInteger:
                         Result = this.GetInteger();
                         break;
                     case XType.XString:
-                        Result = Convert.ToInt32(this.GetString());
+                        Result = Convert.ToDouble(this.GetString());
                         break;
                     case XType.XDouble:
                         this.Host.Memory.Stream.Position = this.Offset;
