@@ -20,19 +20,26 @@ namespace uXMS
         /// </summary>
         public void CreateFile(String Filename, FileMode Mode)
         {
-            if (Active)
+            try
             {
-                FreeStream();
-            }
-            if (Mode== FileMode.Create)
-            {
-                if (File.Exists(Filename))
+                if (Active)
                 {
-                    File.Delete(Filename);
+                    FreeStream();
                 }
+                if (Mode== FileMode.Create)
+                {
+                    if (File.Exists(Filename))
+                    {
+                        File.Delete(Filename);
+                    }
+                }
+                Stream = new FileStream(Filename, Mode);
+                Active = true;
             }
-            Stream = new FileStream(Filename, Mode);
-            Active = true;
+            catch (Exception e)
+            {
+                throw;
+            }
         }
     }
 }

@@ -154,7 +154,14 @@ namespace uXMS
             TempFile.Reset();
             Memory.Reset();
 
-            Datafile.CreateFile(AFilename, FileMode.Open);
+            try
+            {
+                Datafile.CreateFile(AFilename, FileMode.Open);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
 
             Root.Clear();
             Root.ReadInfo(Datafile);
