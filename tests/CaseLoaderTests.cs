@@ -118,22 +118,22 @@ namespace Tests
         static TUCase Sample()
         {
             var c = new TUCase("Root");
-            c.AddItem("Title").SetStr("a \"quoted\" <tag> C:\\dir");
+            c.AddItem("Title").SetStr("a \"quoted\" <tag> C:\\dir & more");
             c.AddItem("Height").SetMM(1500);
             TUCase child = c.AddCase("Child");
             child.AddItem("Code").SetStr("BS8006");
-            child.AddCase("Leaf");
+            child.AddCase("Leaf \"1\" & <2>");
             return c;
         }
 
         static void AssertSampleLoaded(TUCase loaded)
         {
-            Assert.Equal("a \"quoted\" <tag> C:\\dir", loaded.GetItem("Title").GetStr());
-            // XML keeps string values only: a number is written as an empty value.
-            Assert.Equal("", loaded.GetItem("Height").GetStr());
+            Assert.Equal("a \"quoted\" <tag> C:\\dir & more", loaded.GetItem("Title").GetStr());
+            // XML keeps the text of each value: a number comes back as a string.
+            Assert.Equal("1500", loaded.GetItem("Height").GetStr());
             Assert.Equal(new[] { "Child" }, loaded.Cases.Select(x => x.Name));
             Assert.Equal("BS8006", loaded.GetCase("Child").GetItem("Code").GetStr());
-            Assert.Equal(new[] { "Leaf" }, loaded.GetCase("Child").Cases.Select(x => x.Name));
+            Assert.Equal(new[] { "Leaf \"1\" & <2>" }, loaded.GetCase("Child").Cases.Select(x => x.Name));
         }
 
         [Fact]
@@ -155,7 +155,7 @@ namespace Tests
         public void GetXmlThenSetXml()
         {
             string xml = Sample().GetXML();
-            Assert.Contains("Val=\"a $$20quoted$$20 $$21tag$$22 C:$$23dir\"", xml);
+            Assert.Contains("Val=\"a $$20quoted$$20 $$21tag$$22 C:$$23dir &amp; more\"", xml);
             var loaded = new TUCase();
             loaded.SetXML(xml);
             AssertSampleLoaded(loaded);
@@ -177,6 +177,44 @@ namespace Tests
                 Assert.Equal("7000", c.Cases[1].GetCase("limit").GetItem("max").GetStr());
             }
             finally { File.Delete(file); }
+        }
+
+        [Fact]
+        public void LoadXmlReadsTextAndCommentsAndAddsAfterExistingCases()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "<setup><design code=\"RTA\">wall<!-- note --></design></setup>");
+                var c = new TUCase("Setup");
+                c.AddCase("Old");
+                c.LoadXML(file);
+                Assert.Equal(new[] { "Old", "design" }, c.Cases.Select(x => x.Name));
+                Assert.Empty(c.Cases[0].Items);
+                Assert.Equal("RTA", c.Cases[1].GetItem("code").GetStr());
+                var x = new TUCase();
+                x.SetXML("<N Id=\"R\"><!-- note --><I Id=\"A\" Val=\"1\"/></N>");
+                Assert.Equal("1", x.GetItem("A").GetStr());
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
+        public void ASubCaseKeepsItsContentAfterItsRootIsCollected()
+        {
+            TUCase sub = null;
+            var t = new Thread(() =>
+            {
+                sub = new TUCase("Root").GetCase("Sub");
+                sub.AddCase("Leaf");
+                sub.AddItem("Code").SetStr("RTA");
+            });
+            t.Start();
+            t.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Single(sub.Cases);
+            Assert.Equal("RTA", sub.GetItem("Code").GetStr());
         }
 
         [Fact]
@@ -215,6 +253,8 @@ namespace Tests
             Assert.Equal(3.280839895, (double)uCDims.Convert(1.0, "Meter", "Foot"), 9);
             Assert.Equal(39.3700787, (double)uCDims.Convert(1.0, "Meter", "Inches"), 9);
             Assert.Equal(0.239005736, (double)uCDims.Convert(1.0, "Joules", "Calories"), 9);
+            Assert.Equal(1500.0, (double)uCDims.Convert(1.5, "Meter", "Millimeter"), 9);
+            Assert.Equal(25.0, (double)uCDims.Convert(0.25, "Decimal", "Percentage"), 9);
             Assert.Equal("text", uCDims.Convert("text", 16, 0, 3));
             Assert.Equal(0, uCDims.Convert("text", 0, 0, 4));
             Assert.Equal((1, 0), (uCDims.GetUnit("foot"), uCDims.GetUnitDIm("Foot")));
@@ -234,6 +274,10 @@ namespace Tests
             item.SetItem("Run", 3, 0, 1);
             Assert.Equal("Run", item.Name);
             Assert.Equal(3 / 3.280839895 * 1000, item.GetMM(), 6);
+            item.SetRad(Math.PI);
+            Assert.Equal(180, item.GetDeg(), 9);
+            item.SetDec(2.6);
+            Assert.Equal(3, item.GetInt());
         }
     }
 }

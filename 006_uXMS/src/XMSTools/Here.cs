@@ -82,7 +82,7 @@ namespace XMSTools
             {
                 // Converts the stored decimal from its own unit to unit 1 of its dimension; for
                 // Dimension 12 that is "Degree" in the unit table, so a value set by SetRad(1.0)
-                // reads back as 565.486677646163 with the factors as given.
+                // reads back as 57.2957795130823.
                 i = (double)uCDims.Convert(GetDec(), Dimension, DUnit, 1);//(object Val, int ADim, int Unit1, int Unit2)
             }
             catch (Exception) { }
@@ -117,11 +117,9 @@ namespace XMSTools
             int i = 0;
             try
             {
-                // Unit 4 of Dimension 17 is "Integer"; the conversion factor for that row is 1, so
-                // the value only passes through Convert before the cast. The cast from the
-                // returned object throws when Convert returns a boxed double, and the catch then
-                // yields 0.
-                i = (int)uCDims.Convert(ReadInt(), Dimension, DUnit, 4);//(object Val, int ADim, int Unit1, int Unit2)
+                // Unit 4 of Dimension 17 is "Integer"; Convert takes the value as a double, and the
+                // converted value is rounded as ReadInt rounds.
+                i = Convert.ToInt32(uCDims.Convert(DType == 2 ? ReadInt() : ReadDec(), Dimension, DUnit, 4));//(object Val, int ADim, int Unit1, int Unit2)
             }
             catch (Exception) { }
             return i;
@@ -397,8 +395,7 @@ namespace XMSTools
             string i = "";
             try
             {
-                // Only DType 3 holds a string; other types give an empty string, so GetStr on a
-                // numeric item saves as an empty Val.
+                // Only DType 3 holds a string; other types give an empty string.
                 if (DType == 3)
                 {
                     String temps = (string)Val;
@@ -688,9 +685,6 @@ namespace XMSTools
 
         ~TUCase()
         {
-            // The finalizer empties this case's subtree; the order in which finalizers run is not
-            // fixed.
-            Clear();
         }
 
         /// <summary>
@@ -894,6 +888,7 @@ namespace XMSTools
         public static string Sanitize(string aStr)
         {
             //this sanitize is for dummying out characters for quotes and things like that
+            aStr = aStr.Replace("&", "&amp;"); // & (the XML reader turns it back)
             aStr = aStr.Replace("\"", "$$20"); //"
             aStr = aStr.Replace("<", "$$21"); //<
             aStr = aStr.Replace(">", "$$22"); //>
@@ -949,20 +944,19 @@ namespace XMSTools
 
                 XmlNodeList nodes = inXmlNode.ChildNodes;
                 // Text nodes and comments are child nodes too, so they also become cases, named
-                // "#text" or "#comment".
+                // "#text" or "#comment", with no items.
                 for (int i = 0; i < nodes.Count; i++)
                 {
                     xmlNode = inXmlNode.ChildNodes[i];
                     inTreeNode.Cases.Add(new TUCase(xmlNode.Name));
-                    // Cases[i] is only the new case when the list was empty on entry; loading into
-                    // a case that already has children links each subtree to an older case.
-                    subNode = inTreeNode.Cases[i];
+                    // The new case is the last one, after any the case already had.
+                    subNode = inTreeNode.Cases.Last();
                     AddXmlNode(xmlNode, subNode);
                 }
             }
             TUItem item;
-            // For text and comment nodes Attributes is null, so this loop throws for the first
-            // such child node.
+            // For text and comment nodes Attributes is null.
+            if (inXmlNode.Attributes != null)
             foreach (System.Xml.XmlAttribute itemXml in inXmlNode.Attributes)
             {
                 item = new TUItem();
@@ -1011,6 +1005,7 @@ namespace XMSTools
                         // comments become items too. The item gets Name and Val from attributes;
                         // ICt and NCt are ignored on load.
                         TUItem item = new TUItem();
+                        if (xmlNode.Attributes != null)
                         foreach (System.Xml.XmlAttribute itemAtt in xmlNode.Attributes)
                         {
                             if (itemAtt.Name == "Id")
@@ -1030,9 +1025,8 @@ namespace XMSTools
             if (ANode.Name == "")
                 ANode.Name = "NoName"; //could break the xml if not literal name given
 
-            // Names are written without Sanitize, so a name containing quotes or angle brackets
-            // produces malformed XML.
-            sb.Write("\n" + tab + "<N Id=\"" + ANode.Name + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
+            // Names are written with XML escapes, which the XML reader turns back.
+            sb.Write("\n" + tab + "<N Id=\"" + System.Security.SecurityElement.Escape(ANode.Name) + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
 
             // A case with no items and no children is written as a self-closing element.
             if (ANode.Items.Count == 0 && ANode.Cases.Count == 0)
@@ -1045,9 +1039,8 @@ namespace XMSTools
 
             for (int i = 0; i < ANode.Items.Count; i++)
             {
-                // Only GetStr is saved, so any value that is not a string is written as an empty
-                // Val.
-                sb.Write("\n" + tab + '\t' + "<I Id=\"" + ANode.Items[i].Name + "\" Val=\"" + Sanitize(ANode.Items[i].GetStr() ?? "") + "\"/>");
+                // Every value is written as its text, so it loads back as a string.
+                sb.Write("\n" + tab + '\t' + "<I Id=\"" + System.Security.SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + Sanitize(Convert.ToString(ANode.Items[i].Val, System.Globalization.CultureInfo.InvariantCulture)) + "\"/>");
             }
 
             for (int i = 0; i < ANode.Cases.Count; i++)
@@ -1064,7 +1057,7 @@ namespace XMSTools
             if (ANode.Name == "")
                 ANode.Name = "NoName"; //could break the xml if not literal name given
 
-            sb.Append("\n" + tab + "<N Id=\"" + ANode.Name + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
+            sb.Append("\n" + tab + "<N Id=\"" + System.Security.SecurityElement.Escape(ANode.Name) + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
 
             if (ANode.Items.Count == 0 && ANode.Cases.Count == 0)
             {
@@ -1077,10 +1070,10 @@ namespace XMSTools
             for (int i = 0; i < ANode.Items.Count; i++)
             {
                 string tempStr;
-                tempStr = ANode.Items[i].GetStr();
+                tempStr = Convert.ToString(ANode.Items[i].Val, System.Globalization.CultureInfo.InvariantCulture);
                 if (tempStr == null) tempStr = "";
                 tempStr = Sanitize(tempStr);
-                sb.Append("\n" + tab + '\t' + "<I Id=\"" + ANode.Items[i].Name + "\" Val=\"" + tempStr + "\"/>");
+                sb.Append("\n" + tab + '\t' + "<I Id=\"" + System.Security.SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + tempStr + "\"/>");
             }
 
             for (int i = 0; i < ANode.Cases.Count; i++)
@@ -1214,10 +1207,9 @@ namespace XMSTools
 
                 for (x = 0; x <= DimNames.GetUpperBound(0); x++)
                 {
-                    // Only units 0 to 3 are searched, so unit 4 ("Millimeter", "Integer") is never
-                    // matched here. The dimension comes from whichever name matched last; an empty
-                    // unit name matches every padding cell.
-                    for (y = 0; y <= 3; y++)
+                    // The dimension comes from whichever name matched last; an empty unit name
+                    // matches every padding cell.
+                    for (y = 0; y <= 4; y++)
                     {
                         if (DimUnits[x, y] == Unit1)
                         {
@@ -1284,8 +1276,8 @@ namespace XMSTools
             DimUnits = x;
             DimConv = new double[,]{ 
             { 1, 3.280839895, 39.3700787, 0.001, 1000 }, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1},
-            {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,565.486677646163,1,1,1},
-            {1,0.239005736,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}/*No Conversion Necessary*/, {1,1,1,1,1}/*No Conversion Necessary*/, {1,1,1,1,1}, {1,1,1,1,1}};
+            {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}, {1,57.2957795130823,1,1,1},
+            {1,0.239005736,1,1,1}, {1,1,1,1,1}, {1,1,1,1,1}/*No Conversion Necessary*/, {1,1,1,1,1}/*No Conversion Necessary*/, {1,100,1,1,1}, {1,1,1,1,1}};
         }
     }
 }
