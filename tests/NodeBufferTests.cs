@@ -82,5 +82,17 @@ namespace Tests
             Assert.Equal(0.25, ratioBack);
             Assert.Equal(new[] { "Flag", "name", "Count" }, reader.Root.Children[0].Children.Select(e => e.Name));
         }
+
+        [Fact]
+        public void SaveWithoutATreeKeepsTheFile()
+        {
+            string path = Path.Combine(dir, "keep.ini");
+            File.WriteAllText(path, "[Main]\r\nName=Demo\r\n");
+            NodeBuffer.NodeBuffer ini = new NodeBuffer.NodeBuffer();
+            Assert.True(ini.LoadIniFile(path));
+            ini.ReadMode();
+            Record.Exception(() => ini.SaveIniFile(path));
+            Assert.Equal("[Main]\r\nName=Demo\r\n", File.ReadAllText(path));
+        }
     }
 }

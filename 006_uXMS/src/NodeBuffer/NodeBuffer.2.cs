@@ -101,11 +101,6 @@ namespace NodeBuffer
 		
 		public bool SaveIniFile(String aFilename)
 		{
-			// Any existing file is removed first, so if building or writing the text fails
-			// afterwards the old settings are already gone.
-			if (File.Exists(aFilename)==true)
-				File.Delete(aFilename);
-			
 			StringBuilder stack = new StringBuilder();
 			foreach (var aSectionNode in _root.Children)
 			{		
@@ -117,6 +112,10 @@ namespace NodeBuffer
 					stack.AppendLine();
 				}
 			}
+			
+			// Any existing file is removed only once the text is built.
+			if (File.Exists(aFilename)==true)
+				File.Delete(aFilename);
 			
 			using (StreamWriter stateiFile = new StreamWriter(aFilename))
 			{

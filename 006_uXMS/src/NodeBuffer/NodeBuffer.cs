@@ -49,7 +49,7 @@ namespace NodeBuffer
                 {
                     // The final separator is dropped so that Split does not produce a trailing
                     // empty name. An empty file gives an array containing one empty string.
-                    string temp = Encoding.ASCII.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
+                    string temp = Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
                     return temp.Split(new char[] { '\0' });
                 }
             }
@@ -65,7 +65,7 @@ namespace NodeBuffer
 
                 if (size < maxsize - 2)
                 {
-                    String temp = Encoding.ASCII.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
+                    String temp = Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
                     return temp.Split(new char[] { '\0' });
                 }
             }
