@@ -685,6 +685,10 @@ namespace XMSTools
 
         ~TUCase()
         {
+            // The finalizer empties this case's own lists only, not the cases in them, which a
+            // caller may still hold.
+            Cases.Clear();
+            Items.Clear();
         }
 
         /// <summary>
