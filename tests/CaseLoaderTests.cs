@@ -12,7 +12,7 @@ namespace Tests
     {
         /// <summary>
         /// A project with a grade line, a mesh with factors, and a panel of gridded courses with a
-        /// pad, sent through GetProjectCase and SetProjectCase.
+        /// pad and a toe slope, sent through GetProjectCase and SetProjectCase.
         /// </summary>
         static (Project before, TUCase saved, Project after) RoundTrip()
         {
@@ -25,6 +25,8 @@ namespace Tests
             panel.PadRftPresent = true;
             panel.PadRftLength = 2500;
             panel.SoilAngle = 30;
+            panel.ToeOffset = 400;
+            panel.ToeSlope = 20;
             TUCase saved = ProjectCaseLoader.GetProjectCase(p);
             return (p, saved, Load(saved));
         }
@@ -102,6 +104,7 @@ namespace Tests
             Assert.Equal(a.Units.Select(u => (u.GridPresent, u.GridLength, u.WallUnit.ID, u.Grid.ID)),
                 b.Units.Select(u => (u.GridPresent, u.GridLength, u.WallUnit.ID, u.Grid.ID)));
             Assert.Equal((true, 2500.0, 11), (b.PadRftPresent, b.PadRftLength, b.PadMeshID));
+            Assert.Same(q.GridGroup.GridList[0], b.PadRftMesh);
             Assert.Equal((a.Length, a.FootingDepth, a.FootRatio, a.GridRatio, a.SoilAngle), (b.Length, b.FootingDepth, b.FootRatio, b.GridRatio, b.SoilAngle));
             Assert.Equal(3000, b.MinGridLength);
             Assert.Equal(a.MinFootingDepth, b.MinFootingDepth, 6);

@@ -150,6 +150,8 @@ namespace Tests
             // Grids at 0, 0.4 and 0.8 m of a 1.2 m wall share it 0.2 / 0.4 / 0.6.
             Assert.Equal(new[] { 0, 0, 1, 1, 2, 2 }, Array.ConvertAll(u, x => x.CalculatedNCMA.GridPos()));
             Assert.Equal(0.2, u[0].CalculatedNCMA.ACn(), 9);
+            // Caching on from the start still computes the first value.
+            u[2].CalculatedNCMA.cacheAcn = true;
             Assert.Equal(0.4, u[2].CalculatedNCMA.ACn(), 9);
             Assert.Equal(0.6, u[4].CalculatedNCMA.ACn(), 9);
             Assert.Equal(1.1, u[0].CalculatedNCMA.ACnSum(), 9);
@@ -163,9 +165,12 @@ namespace Tests
             Assert.Equal(Math.Tan(Math.PI / 6) * 4.8 + 5, u[2].CalculatedNCMA.Connection(), 9);
             Assert.Equal(0, u[3].CalculatedNCMA.Connection());
 
-            // A pad counts as a grid; clearing to a gravity panel drops every grid and the pad.
+            // A pad counts as a grid but leaves the courses' shares as they were; clearing to a
+            // gravity panel drops every grid and the pad.
             panel.PadRftPresent = true;
             Assert.Equal(4, panel.GridCount());
+            Assert.Equal(0.6, u[4].CalculatedNCMA.ACn(), 9);
+            Assert.Equal(0.3, u[4].CalculatedNCMA.ACnSum(), 9);
             panel.GravityPanel = true;
             Assert.Equal(0, panel.GridCount());
             Assert.True(panel.GravityPanel);
@@ -225,6 +230,11 @@ namespace Tests
             p.Soil.GradeLine.Clear();
             Assert.Equal("N/A", first.BrokenSlope);
             Assert.Equal(0, first.UpperSoilHeight1.MaxValue);
+
+            // A single grade point is a level grade.
+            g.Add(new SoilGrade(3000, 50, 1200, 2000, 0, 0, 0, 0, 0, 0, 0));
+            Assert.Equal(50, g.GetLowerLevelAtPos(1000, true, true), Mm);
+            Assert.Equal(2000, g.GetUpperLevel2AtPos(5000, false, false), Mm);
         }
     }
 }

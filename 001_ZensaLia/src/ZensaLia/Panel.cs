@@ -35,7 +35,7 @@ namespace ZensaLia
         PanelType _PanelType;
         GravityType _GravityType;
 
-        double _MinFootingDepth;
+        public double _MinFootingDepth;
         public double _MinGridLength;
 
         public Panel(Project aProject)
@@ -66,9 +66,7 @@ namespace ZensaLia
             set
             {
                 _PadRftMesh = value;
-                // Setting through PadMeshID looks the mesh up again by ID, so the stored mesh
-                // becomes whatever Project.Grids returns for that ID.
-                PadMeshID = value.ID;
+                _PadMeshID = value.ID;
             }
         }
         /// <summary>

@@ -6,7 +6,7 @@ namespace ZensaLia
     public class TNcmaCalc
     {
         public bool cacheAcn = false;
-        public double AcnVal = 0;        
+        public double AcnVal = -1;
         public PanelUnit FBlock = null;
 
         public TNcmaCalc(PanelUnit ABlock)
@@ -66,9 +66,9 @@ namespace ZensaLia
                 {
                     if (GridPos == 0)
                     {
-                        // GridCount includes the pad, so indices here can go past the course grids
-                        // and GetGridUnit can return null.
-                        if (aPanel.GridCount() > 1)
+                        // The grid above is looked up among the course grids; GridCount would
+                        // count the pad too.
+                        if (GetGridUnit(1) != null)
                         {
                             result = (GetGridUnit(1).RftHeight / 1000 + GetGridUnit(0).RftHeight / 1000) / 2;
                         }
@@ -79,7 +79,7 @@ namespace ZensaLia
                     }
                     else
                     {
-                        if (GridPos < aPanel.GridCount() - 1)
+                        if (GetGridUnit(GridPos + 1) != null)
                         {
                             result = (GetGridUnit(GridPos + 1).RftHeight / 1000 - GetGridUnit(GridPos - 1).RftHeight / 1000) / 2;
                         }

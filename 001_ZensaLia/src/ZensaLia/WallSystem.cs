@@ -16,10 +16,7 @@ namespace ZensaLia
         public GridMfts GridMfts = new GridMfts();
         public UnitGroups UnitGroups = new UnitGroups();
     }
-    /// <summary>
-    /// Derives from a list of its own type.
-    /// </summary>
-    public class WallingSystems : List<WallingSystems>
+    public class WallingSystems : List<WallSystem>
     {
     }
 

@@ -149,11 +149,18 @@ namespace ZensaLia
         /// <summary>
         /// Finds the grade levels at APos by intersecting a vertical probe line at APos with the
         /// grade segment around it. For example, points (Pos 0, Lower 10) and (Pos 10, Lower 20)
-        /// with APos 5 give LowerLevel 15. An empty list yields 0 for all three levels.
+        /// with APos 5 give LowerLevel 15. A single point gives its own levels everywhere, and an
+        /// empty list yields 0 for all three levels.
         /// </summary>
         public void GetLevelsAtPos(double APos, ref double LowerLevel, ref double UpperLevel1, ref double UpperLevel2)
         {
-            if (this.Count > 0)
+            if (this.Count == 1)
+            {
+                LowerLevel = this[0].Lower;
+                UpperLevel1 = this[0].Upper1;
+                UpperLevel2 = this[0].Upper2;
+            }
+            else if (this.Count > 0)
             {
                 int Idx = GetIdxAtPos(APos, false);
                 // Idx is shifted so that Idx - 1 and Idx both index points. A position before the

@@ -80,8 +80,8 @@ namespace XMSTools
                 vCase.GetItem("RftPresent").GetBool(ref aPanelUnit.GridPresent);
             }
             
-            // FirstOrDefault leaves WallUnit null when no block in uList has the stored ID. Code
-            // that uses WallUnit after loading must allow for null.
+            // The WallUnit setter reads the unit's ID, so a block ID missing from uList throws
+            // here and ends the load, as a missing grid does below.
             aPanelUnit.WallUnit = uList.Where(x => x.ID == aCase.GetCase("Block").GetItem("ID").GetInt()).FirstOrDefault();
             // First throws InvalidOperationException when no grid matches the stored ID. That
             // exception propagates up to the catch in SetProjectCase, which aborts the whole load.
@@ -142,7 +142,9 @@ namespace XMSTools
                 vCase.NewItem("PanelGroup").SetInt(aPanel.PanelGroup);
                 vCase.NewItem("PadRftLocked").SetBool(aPanel.PadRftLocked);
 
-                vCase.NewItem("MinFootingDepth").SetMM(aPanel.MinFootingDepth);
+                // The stored minimum: the getter adds the toe slope's depth, which a reload would
+                // add again.
+                vCase.NewItem("MinFootingDepth").SetMM(aPanel._MinFootingDepth);
                 vCase.NewItem("FootRatio").SetDec(aPanel.FootRatio);
                 vCase.NewItem("MinRftLength").SetMM(aPanel.MinGridLength);
 
