@@ -42,5 +42,13 @@ namespace Tests
         {
             Assert.Equal(expected, Flatten.PreFixNotation(ExcelParser.ExcelParser.ParseText(formula)));
         }
+
+        [Fact]
+        public void CellAfterASpaceSpansOnlyItsReference()
+        {
+            const string formula = "=MAX(B1, C1)";
+            PNode c1 = ExcelParser.ExcelParser.ParseText(formula).Nodes[0].Nodes[1].Nodes[0].Nodes[1];
+            Assert.Equal("C1", formula.Substring(c1.FullStartPos(), c1.FullLength()));
+        }
     }
 }

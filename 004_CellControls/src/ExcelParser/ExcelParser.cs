@@ -232,6 +232,9 @@ namespace ExcelParser
                 {
                     aNode.text = "Cell";
                     aNode.token = PNCell;
+                    // The end is taken before StartPos moves, since the row's index counts from the
+                    // start of the node's text.
+                    aNode.FinishPos = aNode.StartPos + match.Groups[6].Index + match.Groups[6].Length;
                     // StartPos is moved to the first non-empty part of the reference, either the
                     // sheet, the "$" or the column letters, so the span skips any leading text.
                     if (match.Groups[1].Length > 0)
@@ -246,7 +249,6 @@ namespace ExcelParser
                     {
                         aNode.StartPos = aNode.StartPos + match.Groups[4].Index;
                     }
-                    aNode.FinishPos = aNode.StartPos + match.Groups[6].Index + match.Groups[6].Length;
                     aNode.Nodes.Add(new PNode(aNode, match.Groups[1]));
                     aNode.Nodes.Add(new PNode(aNode, match.Groups[4]));
                     aNode.Nodes.Add(new PNode(aNode, match.Groups[6]));
@@ -834,8 +836,9 @@ namespace ExcelParser
                         // Tracks how far the rewritten text has shrunk against the original, so
                         // later children keep positions in original coordinates. For example,
                         // replacing "(A1,B2)" (finish minus start is 6) with "@@0" shortens the
-                        // text by 6 - 3 + 1 = 4.
-                        offset += pair.finish - pair.start - marker.Length + 1;
+                        // text by 6 - 3 + 1 = 4. An empty pair "()", its finish moved back onto its
+                        // start, is two characters long, so "@@0" shortens it by 0 - 3 + 2 = -1.
+                        offset += pair.finish - pair.start - marker.Length + (inner == "" ? 2 : 1);
                         aNode.text = oldText.Substring(0, pair.start);
                         aNode.text += marker;
                         // An empty pair "()" has its finish moved back onto its start above, so
