@@ -76,6 +76,23 @@ namespace Tests
         }
 
         [Fact]
+        public void CellNodeReadsADateInColumnAWithNoLabelLeftOfIt()
+        {
+            sheet1.get_Range("A1").Value = new DateTime(2024, 5, 1);
+            ExcelAddIn1.PCellNode node = new ExcelAddIn1.PCellNode(ExcelParser.ExcelParser.ParseText("=A1").Nodes[0], sheet1.get_Range("A1"));
+            node.init(true, 0);
+            Assert.Equal(new DateTime(2024, 5, 1).ToString(), node.Value);
+            Assert.Equal("", node.Name);
+        }
+
+        [Fact]
+        public void GetCellReadsTheNamedSheetQuotedOrNot()
+        {
+            Assert.Same(sheet2, ExcelTools.getCell("Sheet2!B1", book).Worksheet);
+            Assert.Same(sheet2, ExcelTools.getCell("'Sheet2'!B1", book).Worksheet);
+        }
+
+        [Fact]
         public void FunctionOfOneRangeTakesEveryCellOfIt()
         {
             Assert.Equal("Function D1(Flow, B2, B3)\nD1 = MAX(Flow, B2, B3)\nEnd Function\n\n", VB(Function("D1", "=MAX(B1:B3)")));

@@ -196,9 +196,9 @@ namespace CellControls
                 }
             // Visibility follows only the first description child, so a description whose first
             // child is empty stays hidden even when later children have text.
-            if (aNode.Nodes.Count > 4)
+            if (aNode.Nodes.Count > 3)
             {
-                NameVisible = aNode.Nodes[4].text != "";
+                NameVisible = aNode.Nodes.Count > 4 && aNode.Nodes[4].text != "";
                 ValueVisible = aNode.Nodes[3].text != "";
             }
             else

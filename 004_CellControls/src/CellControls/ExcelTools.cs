@@ -63,9 +63,9 @@ namespace CellControls
             Worksheet homesheet;
             if (FullReference.IndexOf("!") != -1)
             {
-                // Starts at index 1, which drops the first character of the sheet part, e.g. a
-                // leading quote.
-                homesheet = getWorksheet(FullReference.Substring(1, FullReference.IndexOf("!") - 1), book);
+                // A quoted sheet part, such as 'My Sheet', loses its quotes, and a doubled quote
+                // inside it reads as one.
+                homesheet = getWorksheet(FullReference.Substring(0, FullReference.IndexOf("!")).Trim('\'').Replace("''", "'"), book);
                 FullReference = FullReference.Substring(FullReference.IndexOf("!") + 1, FullReference.Length - FullReference.IndexOf("!") - 1);
             }
             else

@@ -75,8 +75,8 @@ namespace CellControls {
 			label.Margin = new Thickness(5, 5, 0, 5);
 			label.Text = aContent.Replace("_"," ");
 			addRow(label,false);
-			Grid.SetColumn(label, 1);
-			Grid.SetColumnSpan(label, 2);
+			Grid.SetColumn((UIElement)label.Parent, 1);
+			Grid.SetColumnSpan((UIElement)label.Parent, 2);
 			return label;
 		}
 

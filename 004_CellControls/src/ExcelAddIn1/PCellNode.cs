@@ -83,20 +83,20 @@ namespace ExcelAddIn1
             if (hname)
             {
                 dynamic myValue = ((Excel.Range)Cell.Worksheet.Cells[Row, Col]).get_Value(System.Reflection.Missing.Value);
-                // A null cell value passes through the string cast as null.
+                // A null cell value stays null; any other value, such as a date, is written as text.
                 if (myValue is double) Value = ((double)myValue).ToString();
                 else if (myValue is bool) Value = ((bool)myValue).ToString();
-                else Value = ((string)myValue);
-                // aLRUD picks the label cell: 0 left, 1 right, 2 above, 3 below. Any other value
-                // leaves Name unchanged.
+                else Value = myValue == null ? null : myValue.ToString();
+                // aLRUD picks the label cell: 0 left, 1 right, 2 above, 3 below. Any other value,
+                // or a label left of column 1 or above row 1, leaves Name unchanged.
                 switch (aLRUD)
                 {
                     case 0:
-                        Name = Cell.Worksheet.Cells[Row, Col - 1].Text; break;
+                        if (Col > 1) Name = Cell.Worksheet.Cells[Row, Col - 1].Text; break;
                     case 1:
                         Name = Cell.Worksheet.Cells[Row, Col + 1].Text; break;
                     case 2:
-                        Name = Cell.Worksheet.Cells[Row - 1, Col].Text; break;
+                        if (Row > 1) Name = Cell.Worksheet.Cells[Row - 1, Col].Text; break;
                     case 3:
                         Name = Cell.Worksheet.Cells[Row + 1, Col].Text; break;
                     default: break;

@@ -45,12 +45,18 @@ namespace GridAnimation
         public static void AniSize(FrameworkElement aTarget, double aSWidth, double aSHeight,double aFWidth,double aFHeight,double aDuration, FrameworkElement aParent)
         {
             stop();
+            // Only the run stopped above counts as aborted; this new run writes its end size.
+            aborted = false;
+            story.Children.Clear();
+            story.Completed -= story_Completed;
             story.Completed += story_Completed;
             // FillBehavior.Stop drops the animated value when the timeline ends. story_Completed
             // then assigns To as a local value so the element keeps its final size.
             AniW.FillBehavior = System.Windows.Media.Animation.FillBehavior.Stop;
             AniH.FillBehavior = System.Windows.Media.Animation.FillBehavior.Stop;
+            AniW.Completed -= AniW_Completed;
             AniW.Completed += AniW_Completed;
+            AniH.Completed -= AniH_Completed;
             AniH.Completed += AniH_Completed;
             ftarget = aTarget;
             AniW.Init(aTarget);
