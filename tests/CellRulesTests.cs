@@ -76,6 +76,12 @@ namespace Tests
         }
 
         [Fact]
+        public void SameAddressOnTwoSheetsNamesEachSheetsArgument()
+        {
+            Assert.Equal("Function D1(Flow, B1)\nD1 = Flow-B1\nEnd Function\n\n", VB(Function("D1", "=B1-Sheet2!B1")));
+        }
+
+        [Fact]
         public void FunctionOfOneRangeTakesEveryCellOfIt()
         {
             Assert.Equal("Function D1(Flow, B2, B3)\nD1 = MAX(Flow, B2, B3)\nEnd Function\n\n", VB(Function("D1", "=MAX(B1:B3)")));
@@ -99,6 +105,13 @@ namespace Tests
             Function("B3", "=B2+1");
             Cell b4 = Function("B4", "=B3*B1+B2");
             Assert.Equal(new[] { "Flow", "B2", "B3", "B4" }, SourceGen.SourceGen.TraceTree(b4, cd, book).Select(c => c.Name));
+        }
+
+        [Fact]
+        public void TraceTreeEndsAtAFormulaThatUsesItself()
+        {
+            Cell b2 = Function("B2", "=B2+B1");
+            Assert.Equal(new[] { "Flow", "B2" }, SourceGen.SourceGen.TraceTree(b2, cd, book).Select(c => c.Name));
         }
     }
 }

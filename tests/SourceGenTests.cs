@@ -77,6 +77,17 @@ namespace Tests
             Assert.Equal("B3", b3.Name);
         }
 
+        [Fact]
+        public void MethodsNameAnInputWithASpaceAsTheyDeclareIt()
+        {
+            cd.Cells[0].Props.Name = "Flow Rate";
+            Cell b3 = SecondFunction("=B2+B1");
+            Assert.Contains("\nB2 = Flow_Rate*2;", SourceGen.SourceGen.Gen_CSharp(b3, book, cd));
+            Assert.Contains("input.Flow_Rate = 3;", SourceGen.SourceGen.Gen_CSharp_Struct(b3, book, cd));
+            Assert.Contains("input.Flow_Rate := 3;", SourceGen.SourceGen.Gen_Delphi_Struct(b3, book, cd));
+            Assert.StartsWith("Function MethodB3(Flow_Rate, B2, B3)\n", SourceGen.SourceGen.Gen_VBA(b3, book, cd));
+        }
+
         const string Formula = "=IF(B2=6,SUM(B1:B2),B1^2)*PI()+SIN(B1)";
 
         [Fact]
@@ -99,6 +110,15 @@ namespace Tests
                 "//Function: B3 = 9 - Sheet1!B3 \noutput.B3 = inlineIf(B2==6, (B1+B2), Power(B1, 2))*Math.PI+Math.Sin(B1);\n\n\nreturn output;\n}\n\n" +
                 "public bool test_MethodB3()\n{\nMethodB3_Inputs input = new MethodB3_Inputs();\ninput.B1 = 3;\n\n  return  MethodB3(input).B3==9;\n}\n\n",
                 SourceGen.SourceGen.Gen_CSharp_Struct(SecondFunction(Formula), book, cd));
+        }
+
+        [Fact]
+        public void CSharpStructTestComparesABooleanResultWithABooleanLiteral()
+        {
+            Range b3 = book.ActiveSheet.get_Range("B3");
+            b3.Value = true;
+            b3.Formula = "=B2>B1";
+            Assert.Contains("MethodB3(input).B3==true;", SourceGen.SourceGen.Gen_CSharp_Struct(Function("B3"), book, cd));
         }
 
         [Fact]

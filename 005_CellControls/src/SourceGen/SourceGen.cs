@@ -57,9 +57,9 @@ namespace SourceGen
                     foreach (Cell C in HandleCd.Cells)
                     {
                         string CRef = C.Ref.ToLower().Replace("$", "");
-                        if (CRef == local.ToLower() || CRef == external.ToLower())
+                        if (C.Worksheet.ToLower() + "!" + CRef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
                         {
-                            return C.Name;
+                            return C.Name.Replace(' ', '_');
                         }
                     }
                 }
@@ -67,17 +67,12 @@ namespace SourceGen
                 {
                     foreach (Argument a in HandleProps.Arguments)
                     {
-                        // Any sheet prefix is removed from the argument reference, so it can match
-                        // only the local form; the external comparison then only catches
-                        // references that never had a prefix.
+                        // The argument reference is "Sheet!Ref"; a reference written without a
+                        // sheet is on the function cell's own sheet.
                         string ARef = a.Reference.Replace("$", "").ToLower(); ;
-                        if ( ARef.Contains('!'))
+                        if (ARef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
                         {
-                            ARef = ARef.Substring(ARef.IndexOf('!') + 1);
-                        }
-                        if (ARef == local.ToLower() || ARef == external.ToLower())
-                        {
-                            return a.Name;
+                            return a.Name.Replace(' ', '_');
                         }
                     }
                 }
@@ -122,15 +117,15 @@ namespace SourceGen
                     foreach (Cell C in HandleCd.Cells)
                     {
                         string CRef = C.Ref.ToLower().Replace("$", "");
-                        if (CRef == local.ToLower() || CRef == external.ToLower())
+                        if (C.Worksheet.ToLower() + "!" + CRef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
                         {
                             if (C.Type == CellType.Fun)
                             {
-                                return "output." + C.Name;
+                                return "output." + C.Name.Replace(' ', '_');
                             }
                             else
                             {
-                                return "input." + C.Name;
+                                return "input." + C.Name.Replace(' ', '_');
                             }
                         }
                     }
@@ -140,13 +135,9 @@ namespace SourceGen
                     foreach (Argument a in HandleProps.Arguments)
                     {
                         string ARef = a.Reference.Replace("$", "").ToLower(); ;
-                        if (ARef.Contains('!'))
+                        if (ARef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
                         {
-                            ARef = ARef.Substring(ARef.IndexOf('!') + 1);
-                        }
-                        if (ARef == local.ToLower() || ARef == external.ToLower())
-                        {
-                            return a.Name;
+                            return a.Name.Replace(' ', '_');
                         }
                     }
                 }
@@ -225,13 +216,18 @@ namespace SourceGen
         }
 
 
-        public static List<Cell> TraceTree(Cell FunCell, CellDefs CD, Workbook book)
+        public static List<Cell> TraceTree(Cell FunCell, CellDefs CD, Workbook book, List<Cell> tracing = null)
         {
             if (FunCell.Type != CellType.Fun)
             {
                 System.Windows.Forms.MessageBox.Show("CELL IS NOT A FUNCTION");
                 return null;
             }
+            // tracing holds the cells on the current path; a cell met again on it adds nothing here,
+            // as it is listed where its own trace ends.
+            if (tracing == null) tracing = new List<Cell>();
+            if (tracing.Contains(FunCell)) return new List<Cell>();
+            tracing.Add(FunCell);
 
             List<Cell> KList = new List<Cell>();
             List<Cell> Temp = new List<Cell>();
@@ -256,10 +252,10 @@ namespace SourceGen
                     {
                         if (aCell.Type == CellType.Fun)
                         {
-                            // Recursion follows only Output cells; there is no visited set, so a
-                            // formula that refers back to itself recurses without end before the
-                            // later circular-loop check can run.
-                            List<Cell> template = TraceTree(aCell, CD, book);
+                            // Recursion follows only Output cells and stops at one on the current
+                            // path, so formulas that refer to each other reach the later
+                            // circular-loop check.
+                            List<Cell> template = TraceTree(aCell, CD, book, tracing);
                             foreach (Cell onecell in template)
                             {
                                 // List.Contains compares Cell references, so a cell reached by two
@@ -288,6 +284,7 @@ namespace SourceGen
                     }
                 }
             }
+            tracing.Remove(FunCell);
 
             // Cells whose arguments were not yet in KList are retried until a full pass adds none;
             // a pass with no progress means the remaining cells depend on each other, so the loop
@@ -600,7 +597,7 @@ namespace SourceGen
                 {
                     args += ", ";
                 }
-                args += arg.Name;
+                args += arg.Name.Replace(' ', '_');
             }
 
             string Body = "";
@@ -676,12 +673,13 @@ namespace SourceGen
 
 
             List<Cell> KList = TraceTree(FunCell, CD, book);
+            if (KList == null) return "";
 
             // The final method is renamed "Method<name>" so its emitted expression assigns to that
             // name. The name is put back after the body is built, because the Props object is
             // shared with the sheet model.
             string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name;
+            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
             KList[KList.Count - 1].Props.Name = NewName;
 
 
@@ -704,11 +702,11 @@ namespace SourceGen
             {
                 if (Arguments == "")
                 {
-                    Arguments = C.Name;
+                    Arguments = C.Name.Replace(" ", "_");
                 }
                 else
                 {
-                    Arguments += ", " + C.Name;
+                    Arguments += ", " + C.Name.Replace(" ", "_");
                 }
 
             }
@@ -901,6 +899,7 @@ namespace SourceGen
             string Values = "";
 
             List<Cell> KList = TraceTree(FunCell, CD, book);
+            if (KList == null) return "";
             Generation.SetProgress("Rendering code..", 90);
             string FinishName = KList.Last().Name;
             string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
@@ -991,6 +990,7 @@ namespace SourceGen
             string Values = "";
 
             List<Cell> KList = TraceTree(FunCell, CD, book);
+            if (KList == null) return "";
 
 
             Generation.SetProgress("Structuring Code", 60);
@@ -1051,15 +1051,17 @@ namespace SourceGen
                     if (temp == "") { temp = "0"; }
                     if (temp == "TRUE") { temp = "1"; }
                     if (temp == "FALSE") { temp = "0"; }
-                    Values += "input." + C.Name + " = " + temp + ";\n";
+                    Values += "input." + C.Name.Replace(" ", "_") + " = " + temp + ";\n";
                 }
             }
 
 
 
             // The expected value is the final cell's displayed text, placed directly into the ==
-            // comparison in the test.
+            // comparison in the test; TRUE or FALSE becomes the C# literal.
             string temp2 = ((Range)KList.Last().CellRef).Text;
+            if (temp2 == "TRUE") { temp2 = "true"; }
+            if (temp2 == "FALSE") { temp2 = "false"; }
             Generation.SetProgress("Formatting", 90);
 
 
@@ -1208,6 +1210,7 @@ namespace SourceGen
             string Values = "";
 
             List<Cell> KList = TraceTree(FunCell, CD, book);
+            if (KList == null) return "";
             Generation.SetProgress("Rendering code..", 90);
 
 
@@ -1292,6 +1295,7 @@ namespace SourceGen
             string Values = "";
 
             List<Cell> KList = TraceTree(FunCell, CD, book);
+            if (KList == null) return "";
             Generation.SetProgress("Rendering code..", 90);
 
 
@@ -1344,7 +1348,7 @@ namespace SourceGen
                     if (temp == "") { temp = "0"; }
                     if (temp == "TRUE") { temp = "1"; }
                     if (temp == "FALSE") { temp = "0"; }
-                    Values += "input." + C.Name + " := " + temp + ";\n";
+                    Values += "input." + C.Name.Replace(" ", "_") + " := " + temp + ";\n";
                 }
             }
 
