@@ -50,6 +50,9 @@ namespace SourceGen
                 // means no prefix was written.
                 string local = node.Nodes[1].text + node.Nodes[2].text;
                 string external = node.Nodes[0].text + "!" + node.Nodes[1].text + node.Nodes[2].text;
+                // Definitions and arguments are matched on "sheet!ref"; a reference written without
+                // a sheet is on the function cell's own sheet.
+                string full = (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower();
 
 
                 if (useglobal)
@@ -57,7 +60,7 @@ namespace SourceGen
                     foreach (Cell C in HandleCd.Cells)
                     {
                         string CRef = C.Ref.ToLower().Replace("$", "");
-                        if (C.Worksheet.ToLower() + "!" + CRef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
+                        if (C.Worksheet.ToLower() + "!" + CRef == full)
                         {
                             return C.Name.Replace(' ', '_');
                         }
@@ -67,10 +70,8 @@ namespace SourceGen
                 {
                     foreach (Argument a in HandleProps.Arguments)
                     {
-                        // The argument reference is "Sheet!Ref"; a reference written without a
-                        // sheet is on the function cell's own sheet.
                         string ARef = a.Reference.Replace("$", "").ToLower(); ;
-                        if (ARef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
+                        if (ARef == full)
                         {
                             return a.Name.Replace(' ', '_');
                         }
@@ -110,6 +111,9 @@ namespace SourceGen
             {
                 string local = node.Nodes[1].text + node.Nodes[2].text;
                 string external = node.Nodes[0].text + "!" + node.Nodes[1].text + node.Nodes[2].text;
+                // Definitions and arguments are matched on "sheet!ref"; a reference written without
+                // a sheet is on the function cell's own sheet.
+                string full = (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower();
 
 
                 if (useglobal)
@@ -117,7 +121,7 @@ namespace SourceGen
                     foreach (Cell C in HandleCd.Cells)
                     {
                         string CRef = C.Ref.ToLower().Replace("$", "");
-                        if (C.Worksheet.ToLower() + "!" + CRef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
+                        if (C.Worksheet.ToLower() + "!" + CRef == full)
                         {
                             if (C.Type == CellType.Fun)
                             {
@@ -135,7 +139,7 @@ namespace SourceGen
                     foreach (Argument a in HandleProps.Arguments)
                     {
                         string ARef = a.Reference.Replace("$", "").ToLower(); ;
-                        if (ARef == (node.Nodes[0].text == "" ? HandleProps.parent.Worksheet + "!" + local : external).ToLower())
+                        if (ARef == full)
                         {
                             return a.Name.Replace(' ', '_');
                         }
