@@ -282,10 +282,10 @@ namespace ZensaLia
             get
             {
                 string result;
-                double slopoffset = 0;
+                double slopeAngle = 0;
                 // Uses 3.1415 here but full pi when converting back, so the degrees returned
                 // differ slightly from SoilAngle.
-                double soilinangle = (SoilAngle * 3.1415) / 180;
+                double soilAngleRad = (SoilAngle * 3.1415) / 180;
                 double yy = (UpperSoilHeight2.MaxValue - UpperSoilHeight1.MaxValue) / 1000;
                 double bb = SoilBreak / 1000;
                 double xx = SoilOffset / 1000;
@@ -294,39 +294,39 @@ namespace ZensaLia
                 // from the offset to the break, never steeper than SoilAngle.
                 if ((xx != 0) && (xx < 2 * h))
                 {
-                    slopoffset = Math.Atan(yy / (xx + yy * Math.Tan(-soilinangle)));
-                    if (slopoffset < soilinangle)
+                    slopeAngle = Math.Atan(yy / (xx + yy * Math.Tan(-soilAngleRad)));
+                    if (slopeAngle < soilAngleRad)
                     {
-                        soilinangle = slopoffset;
+                        soilAngleRad = slopeAngle;
                     }
                 }
                 // A break farther than twice the height sets the angle to zero.
                 if (xx > (2 * h))
                 {
-                    slopoffset = 0;
-                    if (slopoffset < soilinangle)
+                    slopeAngle = 0;
+                    if (slopeAngle < soilAngleRad)
                     {
-                        soilinangle = slopoffset;
+                        soilAngleRad = slopeAngle;
                     }
                 }
                 if ((xx == 0) && (bb > (2 * h)))
                 {
-                    slopoffset = soilinangle;
+                    slopeAngle = soilAngleRad;
                 }
                 // When the break width is under twice the height, the rise is taken over 2h. For
                 // example, a 1 m rise with h = 3 m gives atan(1/6), about 9.5 degrees.
                 if (bb < (2 * h))
                 {
-                    slopoffset = Math.Atan(yy / (2 * h));
-                    if (slopoffset < soilinangle)
+                    slopeAngle = Math.Atan(yy / (2 * h));
+                    if (slopeAngle < soilAngleRad)
                     {
-                        soilinangle = slopoffset;
+                        soilAngleRad = slopeAngle;
                     }
                 }
-                slopoffset = Math.Min(slopoffset, soilinangle);
+                slopeAngle = Math.Min(slopeAngle, soilAngleRad);
                 if (yy != 0)
                 {
-                    result = Convert.ToString((180 * slopoffset) / 3.141592653589793238462643383279502884197169399375105);
+                    result = Convert.ToString((180 * slopeAngle) / Math.PI);
                 }
                 else
                 {
