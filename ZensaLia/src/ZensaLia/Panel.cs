@@ -191,8 +191,7 @@ namespace ZensaLia
                     result.MinValue = result.MaxValue;
                     for (int i = 0; i < Project.Soil.GradeLine.Count; i++)
                     {
-                        bool LDBetween = Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i);
-                        if (LDBetween)
+                        if (Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i))
                         {
                             result.MaxValue = Math.Max(result.MaxValue, Project.Soil.GradeLine[i].Lower);
                             result.MinValue = Math.Min(result.MinValue, Project.Soil.GradeLine[i].Lower);
@@ -222,8 +221,7 @@ namespace ZensaLia
                     result.MinValue = result.MaxValue;
                     for (int i = 0; i < Project.Soil.GradeLine.Count; i++)
                     {
-                        bool LDBetween = Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i);
-                        if (LDBetween)
+                        if (Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i))
                         {
                             result.MaxValue = Math.Max(result.MaxValue, Project.Soil.GradeLine[i].Upper1);
                             result.MinValue = Math.Min(result.MinValue, Project.Soil.GradeLine[i].Upper1);
@@ -259,8 +257,7 @@ namespace ZensaLia
                     result.MinValue = result.MaxValue;
                     for (int i = 0; i < Project.Soil.GradeLine.Count; i++)
                     {
-                        bool LDBetween = Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i);
-                        if (LDBetween)
+                        if (Project.Soil.GradeLine.IsBetween(Offset, Offset + Length, i))
                         {
                             result.MaxValue = Math.Max(result.MaxValue, Project.Soil.GradeLine[i].Upper2);
                             result.MinValue = Math.Min(result.MinValue, Project.Soil.GradeLine[i].Upper2);
@@ -423,8 +420,8 @@ namespace ZensaLia
             get
             {
                 double result;
-                // Throws if there is no "BoolAbu" factor, because GetFactor returns a default
-                // Factor with a null Value check skipped; Value 1 marks bridge partial factors.
+                // Without a "BoolAbu" factor, GetFactor returns a default Factor whose Value is 0;
+                // Value 1 marks bridge partial factors.
                 bool BridgePF = Project.PartialFactors.GetFactor("BoolAbu").Value == 1;
                 result = _MinGridLength;
                 if (!Project.DisableRatio)
