@@ -16,13 +16,13 @@ namespace ZensaLia
         public PanelUnit GetGridUnit(int GridNo)
         {
             PanelUnit result = null;
-            int GridNOut = -1;
+            int CurGridNo = -1;
             for (int i = 0; i < FBlock.Panel.Units.Count; i++)
             {
                 if (FBlock.Panel.Units[i].GridPresent)
                 {
-                    GridNOut++;
-                    if (GridNOut == GridNo)
+                    CurGridNo++;
+                    if (CurGridNo == GridNo)
                     {
                         result = FBlock.Panel.Units[i];
                         break;
@@ -47,7 +47,7 @@ namespace ZensaLia
         }
         /// <summary>
         /// Tributary height of this grid, halfway to the neighbouring grids. For example, grids at
-        /// 0.2, 0.8 and 1.4 m give the middle grid (1.4 - 0.8... ) 0.6 m.
+        /// 0.2, 0.8 and 1.4 m give the middle grid (1.4 - 0.2) / 2 = 0.6 m.
         /// </summary>
         public double ACn()
         {
@@ -136,7 +136,6 @@ namespace ZensaLia
             int i;
             int GridPos;
             Panel aPanel = FBlock.Panel;
-            double Acn;
             bool IsTopGrid;
 
             bool IsBotGrid = (GetGridUnit(0) == FBlock);
@@ -156,8 +155,7 @@ namespace ZensaLia
                 GridPos = this.GridPos();
                 for (i = 0; i < GridPos; i++)
                 {
-                    Acn = GetGridUnit(i).CalculatedNCMA.ACn();
-                    result = result + Acn;
+                    result = result + GetGridUnit(i).CalculatedNCMA.ACn();
                 }
                 result = (aPanel.Height / 1000) - (result + ACn() / 2);
             }
