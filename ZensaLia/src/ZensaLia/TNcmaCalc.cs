@@ -163,8 +163,7 @@ namespace ZensaLia
         }
         public double Shear()
         {
-            double result = FBlock.WallUnit.ShearD.GetValue(WW());
-            return result;
+            return FBlock.WallUnit.ShearD.GetValue(WW());
         }
 
         public double Connection()

@@ -71,8 +71,7 @@ namespace ZensaLia
         /// </summary>
         public bool IsBetween(double pos1, double pos2, int Idx)
         {
-            bool ret = (this[Idx].Pos > pos1) && (this[Idx].Pos < pos2);
-            return ret;
+            return (this[Idx].Pos > pos1) && (this[Idx].Pos < pos2);
         }
 
         public static void Intersection_GetEquation(RPoint P1, RPoint P2, ref double slope, ref double intercept)
