@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ElvaTec
 {
-    public class AnalysisList : System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, bool>>
+    public class AnalysisList : List<KeyValuePair<string, bool>>
     {
     }
 
@@ -25,7 +25,7 @@ namespace ElvaTec
             yInt1 = ayInt1; yInt2 = ayInt2; yInt3 = ayInt3; m1 = am1; m2 = am2;
         }
     }
-    public class Formula : System.Collections.Generic.List<FormulaEntry>
+    public class Formula : List<FormulaEntry>
     {
         public double WW;
         public bool UnitUnit;
