@@ -90,9 +90,9 @@ namespace CellControls
                 {
                     anode.Nodes[i] = initializeCells(anode.Nodes[i], WB, homesheet);
                 }
-                // Only token 13 nodes that are not yet PCellNodes get changed, so running this
+                // Only PNCell nodes that are not yet PCellNodes get changed, so running this
                 // twice leaves them as they are.
-                if (anode.token == 13)
+                if (anode.token == ExcelParser.ExcelParser.PNCell)
                 {
                     if (!(anode is ExcelAddIn1.PCellNode))
                     {

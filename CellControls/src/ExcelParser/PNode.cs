@@ -45,25 +45,25 @@ namespace ExcelParser
         {
             switch (aNode.token)
             {
-                case 11:
+                case ExcelParser.PNFunc:
                     return true;
-                case 9:
+                case ExcelParser.PNBrackets:
                     return true;
-                case 15:
+                case ExcelParser.PNFloat:
                     return true;
-                case 16:
+                case ExcelParser.PNInt:
                     return true;
-                case 17:
+                case ExcelParser.PNString:
                     return true;
-                case 18:
+                case ExcelParser.PNChar:
                     return true;
-                case 13:
+                case ExcelParser.PNCell:
                     return true;
-                case 14:
+                case ExcelParser.PNIdent:
                     return true;
-                case 20:
+                case ExcelParser.PNTableCell:
                     return true;
-                case 21:
+                case ExcelParser.PNCellRange:
                     return true;
                 default:
                     return false;
