@@ -168,7 +168,7 @@ namespace GridAnimation
 
         public double To
         {
-            get { return (double)(double)base.GetValue(ToProperty); }
+            get { return (double)base.GetValue(ToProperty); }
             set { if (WidthMode)
             base.SetValue(ToProperty, SolveWidth(value));
                 else base.SetValue(ToProperty, value); }
