@@ -78,7 +78,7 @@ namespace CellControls
                 WPFRender.InitCell(ExcelNode);
                 // These are read before the text blocks are forced visible, because NameVisible
                 // and ValueVisible report the current Visibility of those blocks.
-                var v = NameVisible; var v2 = ValueVisible;
+                var wasNameVisible = NameVisible; var wasValueVisible = ValueVisible;
                 var h = Height;var w = Width;
                 Height = double.NaN;Width = double.NaN;
                 txt_CellName.Visibility = Visibility.Visible;txt_CellValue.Visibility = Visibility.Visible;
@@ -105,11 +105,11 @@ namespace CellControls
 
                 // Restores the caller's visibility by setting the blocks directly rather than
                 // through NameVisible and ValueVisible, whose setters would call isinit again.
-                if(v)
+                if(wasNameVisible)
                     txt_CellName.Visibility = Visibility.Visible;
                 else
                     txt_CellName.Visibility = Visibility.Hidden;
-                if (v2)
+                if (wasValueVisible)
                     txt_CellValue.Visibility = Visibility.Visible;
                 else
                     txt_CellValue.Visibility = Visibility.Hidden;
