@@ -97,13 +97,12 @@ namespace ExcelAddIn1 {
         }
         /// <summary>
         /// Cuts the text a parse node covers out of the formula, shifting the start by EQoffset;
-        /// for "=A1+B2" with starter 1, EQoffset 0 and length 2 it returns "A1", and a span running
+        /// for "=A1+B2" with startPos 1, EQoffset 0 and length 2 it returns "A1", and a span running
         /// past the end makes Substring throw, so "ERR" is returned instead.
         /// </summary>
-        string getsub(string FullEQ, int EQoffset, int starter, int lengther) {
+        string getsub(string FullEQ, int EQoffset, int startPos, int length) {
             try {
-                int start = starter + EQoffset;
-                int length = lengther;
+                int start = startPos + EQoffset;
                 return FullEQ.Substring(start, length);
             } catch (Exception) {
                 return "ERR";
@@ -247,8 +246,7 @@ namespace ExcelAddIn1 {
 
         private void RefreshCell()
         {
-            Excel.Range ARange = Globals.ThisAddIn.Application.ActiveCell;
-            showVis(false, ARange);
+            showVis(false, Globals.ThisAddIn.Application.ActiveCell);
         }
 
         /// <summary>
@@ -375,8 +373,7 @@ namespace ExcelAddIn1 {
                     continue;
                 switch (vbcomponent.Name) {
                     case "Module1":
-                        Microsoft.Vbe.Interop.VBComponent component = vbcomponent;
-                        System.Windows.MessageBox.Show("Found: " + component.Name);
+                        System.Windows.MessageBox.Show("Found: " + vbcomponent.Name);
                         Microsoft.Vbe.Interop.CodeModule code = vbcomponent.CodeModule;
                         int totalLines = code.CountOfLines;
                         // The upper bound reads CountOfLines on every pass, because the deletions
@@ -403,9 +400,9 @@ namespace ExcelAddIn1 {
                                 string procString = code.get_Lines(procBodyStart, mult);
                                 // Line breaks and underscores are stripped so the multi-line
                                 // signature reads as one line.
-                                procString = procString.Replace("\n", string.Empty); ;
-                                procString = procString.Replace("\r", string.Empty); ;
-                                procString = procString.Replace("_", string.Empty); ;
+                                procString = procString.Replace("\n", string.Empty);
+                                procString = procString.Replace("\r", string.Empty);
+                                procString = procString.Replace("_", string.Empty);
                                 line += procLines - 1;
                                 int secondline = mult;
                                 int headerSize = procBodyStart - procStart + 1;
@@ -471,7 +468,7 @@ namespace ExcelAddIn1 {
                     }
                 }
             }
-            string bigdefs = "Sub DescribeFunction(FuncName As String, FuncDesc As String, Category As String, ArgDesc As Variant)\n" +
+            return "Sub DescribeFunction(FuncName As String, FuncDesc As String, Category As String, ArgDesc As Variant)\n" +
     "Application.MacroOptions _\nMacro:=FuncName, _\nDescription:=FuncDesc, _\nCategory:=Category, _\n" +
     "ArgumentDescriptions:=ArgDesc\nEnd Sub         \n" +
     "Function Power(Var1 , Var2)\nPower = Var1 ^ Var2\nEnd Function         \n" +
@@ -495,7 +492,6 @@ namespace ExcelAddIn1 {
     "If (IsMissing(num6) = False) Then \nIf (num6 < MIN) Then \nMIN = num6 \nEnd If \nEnd If \n\n" +
     "If (IsMissing(num7) = False) Then \nIf (num7 < MIN) Then \nMIN = num7 \nEnd If \nEnd If \n\n" +
     "End Function              \nSub DefineFunctions()\n" + defs + "\nEnd Sub\n";
-            return bigdefs;
         }
 
         /// <summary>
@@ -526,8 +522,7 @@ namespace ExcelAddIn1 {
                             int totalLines = code.CountOfLines;
                             if (totalLines == 0)
                                 return "";
-                            string text = code.get_Lines(1, totalLines);
-                            return text;
+                            return code.get_Lines(1, totalLines);
                         default:
                             break;
                     }
@@ -557,8 +552,7 @@ namespace ExcelAddIn1 {
                         case "Module1":
                             present = true;
                             Microsoft.Vbe.Interop.CodeModule code = vbcomponent.CodeModule;
-                            int totalLines = code.CountOfLines;
-                            code.DeleteLines(1, totalLines);
+                            code.DeleteLines(1, code.CountOfLines);
                             code.AddFromString(VBACode);
                             break;
                         default:
