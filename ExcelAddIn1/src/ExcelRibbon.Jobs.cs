@@ -140,11 +140,11 @@ namespace ExcelAddIn1 {
                 visual.KeyDown += Visualizer_KeyDown;
                 visual.markWrong.Click += mark_wrong;
                 visual.markRight.Click += mark_right;
-                visual.markChanged.Click += mark_ch;
+                visual.markChanged.Click += mark_changed;
             }
-            Visual newWPF = (Visual)vis.elementHost1.Child;
-            newWPF.area.Content = WPFRender.RenderNode(tree);
-            newWPF.eqbox.Text = formula;
+            Visual view = (Visual)vis.elementHost1.Child;
+            view.area.Content = WPFRender.RenderNode(tree);
+            view.eqbox.Text = formula;
             // Node positions index the formula as shown in eqbox; ControlClicked and RenderTree
             // each add one back after subtracting equationOffset.
             equationOffset = 1;

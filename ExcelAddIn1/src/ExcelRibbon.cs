@@ -184,8 +184,8 @@ namespace ExcelAddIn1 {
         {
             if (aControl is CellGrid)
                 CellClicked(aControl.ExcelNode, true);
-            Visual newWPF = (Visual)vis.elementHost1.Child;
-            newWPF.eqbox.Focus();
+            Visual view = (Visual)vis.elementHost1.Child;
+            view.eqbox.Focus();
             // Positions are shifted one character right; a start below zero is clamped to 0 and a
             // zero length becomes 1, so a node at position 4 with length 0 selects one character
             // starting at 5.
@@ -193,9 +193,9 @@ namespace ExcelAddIn1 {
             int length = aControl.ExcelNode.FullLength();
             if (start < 0) start = 0;
             if (length == 0) length++;
-            newWPF.eqbox.SelectionStart = start;
-            newWPF.eqbox.SelectionLength = length;
-            newWPF.eqbox.Focus();
+            view.eqbox.SelectionStart = start;
+            view.eqbox.SelectionLength = length;
+            view.eqbox.Focus();
         }
 
         /// <summary>
@@ -214,14 +214,14 @@ namespace ExcelAddIn1 {
             Excel.Range ARange = ExcelRibbon.sheet.get_Range(aNode.Nodes[1].text + aNode.Nodes[2].text);
             string type = "Cell";
             // A cell holding text or nothing gives that text or "".
-            string newEQ = Convert.ToString(ARange.Value);
+            string valueText = Convert.ToString(ARange.Value);
             // Nodes[0] to Nodes[2] were already read above, so Count is at least 3 and an Add
             // lands at the right index; on a repeat call the existing nodes are overwritten rather
             // than appended.
             if (aNode.Nodes.Count < 4)
-                aNode.Nodes.Add(new Tree(aNode, newEQ, 0, newEQ.Length));
+                aNode.Nodes.Add(new Tree(aNode, valueText, 0, valueText.Length));
             else
-                aNode.Nodes[3].text = newEQ;
+                aNode.Nodes[3].text = valueText;
             if (aNode.Nodes.Count < 5)
                 aNode.Nodes.Add(new Tree(aNode, type, 0, type.Length));
             else
@@ -267,7 +267,7 @@ namespace ExcelAddIn1 {
             RefreshCell();
         }
 
-        private void mark_ch(object sender, System.Windows.RoutedEventArgs e)
+        private void mark_changed(object sender, System.Windows.RoutedEventArgs e)
         {
             
             this.button5_Click(sender, null);
