@@ -39,10 +39,10 @@ namespace ExcelAddIn1
 
         private static void ScanCD(CellDefs aCD, TUCase aCase)
         {
-            TUCase sconn = aCase.AddCase("Cells");
+            TUCase cellsCase = aCase.AddCase("Cells");
             // Cells whose Type is zero are skipped, so they never appear in the document and are
             // not restored on reading.
-            foreach (Cell cell in aCD.Cells) if (cell.Type != 0) ScanCell(cell, sconn);
+            foreach (Cell cell in aCD.Cells) if (cell.Type != CellType.Undef) ScanCell(cell, cellsCase);
         }
 
         private static CellDefs ReadCD(TUCase aCase, Workbook book, CellDefs CD)
