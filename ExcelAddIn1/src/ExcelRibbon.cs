@@ -97,13 +97,12 @@ namespace ExcelAddIn1 {
         }
         /// <summary>
         /// Cuts the text a parse node covers out of the formula, shifting the start by EQoffset;
-        /// for "=A1+B2" with starter 1, EQoffset 0 and length 2 it returns "A1", and a span running
+        /// for "=A1+B2" with startPos 1, EQoffset 0 and length 2 it returns "A1", and a span running
         /// past the end makes Substring throw, so "ERR" is returned instead.
         /// </summary>
-        string getsub(string FullEQ, int EQoffset, int starter, int lengther) {
+        string getsub(string FullEQ, int EQoffset, int startPos, int length) {
             try {
-                int start = starter + EQoffset;
-                int length = lengther;
+                int start = startPos + EQoffset;
                 return FullEQ.Substring(start, length);
             } catch (Exception) {
                 return "ERR";
@@ -185,8 +184,8 @@ namespace ExcelAddIn1 {
         {
             if (aControl is CellGrid)
                 CellClicked(aControl.ExcelNode, true);
-            Visual newWPF = (Visual)vis.elementHost1.Child;
-            newWPF.eqbox.Focus();
+            Visual view = (Visual)vis.elementHost1.Child;
+            view.eqbox.Focus();
             // Positions are shifted one character right; a start below zero is clamped to 0 and a
             // zero length becomes 1, so a node at position 4 with length 0 selects one character
             // starting at 5.
@@ -194,9 +193,9 @@ namespace ExcelAddIn1 {
             int length = aControl.ExcelNode.FullLength();
             if (start < 0) start = 0;
             if (length == 0) length++;
-            newWPF.eqbox.SelectionStart = start;
-            newWPF.eqbox.SelectionLength = length;
-            newWPF.eqbox.Focus();
+            view.eqbox.SelectionStart = start;
+            view.eqbox.SelectionLength = length;
+            view.eqbox.Focus();
         }
 
         /// <summary>
@@ -215,14 +214,14 @@ namespace ExcelAddIn1 {
             Excel.Range ARange = ExcelRibbon.sheet.get_Range(aNode.Nodes[1].text + aNode.Nodes[2].text);
             string type = "Cell";
             // A cell holding text or nothing gives that text or "".
-            string newEQ = Convert.ToString(ARange.Value);
+            string valueText = Convert.ToString(ARange.Value);
             // Nodes[0] to Nodes[2] were already read above, so Count is at least 3 and an Add
             // lands at the right index; on a repeat call the existing nodes are overwritten rather
             // than appended.
             if (aNode.Nodes.Count < 4)
-                aNode.Nodes.Add(new Tree(aNode, newEQ, 0, newEQ.Length));
+                aNode.Nodes.Add(new Tree(aNode, valueText, 0, valueText.Length));
             else
-                aNode.Nodes[3].text = newEQ;
+                aNode.Nodes[3].text = valueText;
             if (aNode.Nodes.Count < 5)
                 aNode.Nodes.Add(new Tree(aNode, type, 0, type.Length));
             else
@@ -247,8 +246,7 @@ namespace ExcelAddIn1 {
 
         private void RefreshCell()
         {
-            Excel.Range ARange = Globals.ThisAddIn.Application.ActiveCell;
-            showVis(false, ARange);
+            showVis(false, Globals.ThisAddIn.Application.ActiveCell);
         }
 
         /// <summary>
@@ -269,7 +267,7 @@ namespace ExcelAddIn1 {
             RefreshCell();
         }
 
-        private void mark_ch(object sender, System.Windows.RoutedEventArgs e)
+        private void mark_changed(object sender, System.Windows.RoutedEventArgs e)
         {
             
             this.button5_Click(sender, null);
@@ -375,8 +373,7 @@ namespace ExcelAddIn1 {
                     continue;
                 switch (vbcomponent.Name) {
                     case "Module1":
-                        Microsoft.Vbe.Interop.VBComponent component = vbcomponent;
-                        System.Windows.MessageBox.Show("Found: " + component.Name);
+                        System.Windows.MessageBox.Show("Found: " + vbcomponent.Name);
                         Microsoft.Vbe.Interop.CodeModule code = vbcomponent.CodeModule;
                         int totalLines = code.CountOfLines;
                         // The upper bound reads CountOfLines on every pass, because the deletions
@@ -403,9 +400,9 @@ namespace ExcelAddIn1 {
                                 string procString = code.get_Lines(procBodyStart, mult);
                                 // Line breaks and underscores are stripped so the multi-line
                                 // signature reads as one line.
-                                procString = procString.Replace("\n", string.Empty); ;
-                                procString = procString.Replace("\r", string.Empty); ;
-                                procString = procString.Replace("_", string.Empty); ;
+                                procString = procString.Replace("\n", string.Empty);
+                                procString = procString.Replace("\r", string.Empty);
+                                procString = procString.Replace("_", string.Empty);
                                 line += procLines - 1;
                                 int secondline = mult;
                                 int headerSize = procBodyStart - procStart + 1;
@@ -471,7 +468,7 @@ namespace ExcelAddIn1 {
                     }
                 }
             }
-            string bigdefs = "Sub DescribeFunction(FuncName As String, FuncDesc As String, Category As String, ArgDesc As Variant)\n" +
+            return "Sub DescribeFunction(FuncName As String, FuncDesc As String, Category As String, ArgDesc As Variant)\n" +
     "Application.MacroOptions _\nMacro:=FuncName, _\nDescription:=FuncDesc, _\nCategory:=Category, _\n" +
     "ArgumentDescriptions:=ArgDesc\nEnd Sub         \n" +
     "Function Power(Var1 , Var2)\nPower = Var1 ^ Var2\nEnd Function         \n" +
@@ -495,7 +492,6 @@ namespace ExcelAddIn1 {
     "If (IsMissing(num6) = False) Then \nIf (num6 < MIN) Then \nMIN = num6 \nEnd If \nEnd If \n\n" +
     "If (IsMissing(num7) = False) Then \nIf (num7 < MIN) Then \nMIN = num7 \nEnd If \nEnd If \n\n" +
     "End Function              \nSub DefineFunctions()\n" + defs + "\nEnd Sub\n";
-            return bigdefs;
         }
 
         /// <summary>
@@ -526,8 +522,7 @@ namespace ExcelAddIn1 {
                             int totalLines = code.CountOfLines;
                             if (totalLines == 0)
                                 return "";
-                            string text = code.get_Lines(1, totalLines);
-                            return text;
+                            return code.get_Lines(1, totalLines);
                         default:
                             break;
                     }
@@ -557,8 +552,7 @@ namespace ExcelAddIn1 {
                         case "Module1":
                             present = true;
                             Microsoft.Vbe.Interop.CodeModule code = vbcomponent.CodeModule;
-                            int totalLines = code.CountOfLines;
-                            code.DeleteLines(1, totalLines);
+                            code.DeleteLines(1, code.CountOfLines);
                             code.AddFromString(VBACode);
                             break;
                         default:
