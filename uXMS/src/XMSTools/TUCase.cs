@@ -348,8 +348,7 @@ namespace XMSTools
             {
                 // An unboxing cast; any Val that is not a boxed bool, including null, throws here
                 // and the result stays false.
-                bool tempd = (bool)Val;
-                i = tempd;
+                i = (bool)Val;
             }
             catch (Exception) { }
             return i;
@@ -364,8 +363,7 @@ namespace XMSTools
                 // attempting a cast.
                 if (DType == 1)
                 {
-                    double tempd = (double)Val;
-                    i = tempd;
+                    i = (double)Val;
                 }
             }
             catch (Exception) { }
@@ -381,8 +379,7 @@ namespace XMSTools
                 // value of 2.5 rounds to 2 under Math.Round's default banker's rounding.
                 if (DType == 2)
                 {
-                    int tempi = (int)Val;
-                    i = tempi;
+                    i = (int)Val;
                 }
                 else i = (int)Math.Round(ReadDec());
             }
@@ -398,8 +395,7 @@ namespace XMSTools
                 // Only DType 3 holds a string; other types give an empty string.
                 if (DType == 3)
                 {
-                    String temps = (string)Val;
-                    i = temps;
+                    i = (string)Val;
                 }
             }
             catch (Exception) { }
@@ -410,8 +406,7 @@ namespace XMSTools
         {
             try
             {
-                bool tempd = AVal;
-                Val = tempd;
+                Val = AVal;
                 // DType codes are fixed by the Write methods: 0 bool, 1 double, 2 int, 3 string.
                 // AssignCase copies values by switching on these same codes.
                 DType = 0;
@@ -423,8 +418,7 @@ namespace XMSTools
         {
             try
             {
-                double tempd = AVal;
-                Val = tempd;
+                Val = AVal;
                 DType = 1;
             }
             catch (Exception) { }
@@ -434,8 +428,7 @@ namespace XMSTools
         {
             try
             {
-                int tempi = AVal;
-                Val = tempi;
+                Val = AVal;
                 DType = 2;
             }
             catch (Exception) { }
@@ -445,8 +438,7 @@ namespace XMSTools
         {
             try
             {
-                String temps = AVal;
-                Val = temps;
+                Val = AVal;
                 DType = 3;
             }
             catch (Exception) { }
@@ -826,7 +818,7 @@ namespace XMSTools
 
         public TUItem AddItem(String AName, double Value, int Dim, int Uni)
         {
-            TUItem i = null; ;
+            TUItem i = null;
             try
             {
                 i = NewItem(AName);
@@ -1130,14 +1122,12 @@ namespace XMSTools
 
         public static int ConvSDim(int ASDim)
         {
-            int i = 0;
-            return i;
+            return 0;
         }
 
         public static int ConvSUni(int ASUni)
         {
-            int i = 0;
-            return i;
+            return 0;
         }
 
         public static int GetUnit(String AUnit)
