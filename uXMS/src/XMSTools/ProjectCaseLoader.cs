@@ -17,7 +17,7 @@ namespace XMSTools
     {
         #region -- Project Get/Set --
 
-        private static double rrbool(bool abool)
+        private static double BoolToDec(bool abool)
         {
             // True is stored as -1 and false as 0, as a decimal. Readers of these items should
             // treat any nonzero value as true, not compare with 1.
@@ -40,12 +40,12 @@ namespace XMSTools
                 vCase.NewItem("RftPresent").SetBool(aPanelUnit.GridPresent);
                 vCase.NewItem("RftElevation").SetMM(aPanelUnit.RftHeight);
                 // RftIsTop and IsTopGrid hold the same value. Both use the -1/0 encoding.
-                vCase.NewItem("RftIsTop").SetDec(rrbool(aPanelUnit.IsTopGrid()));
+                vCase.NewItem("RftIsTop").SetDec(BoolToDec(aPanelUnit.IsTopGrid()));
 
-                vCase.NewItem("IsTopGrid").SetDec(rrbool(aPanelUnit.IsTopGrid()));
-                vCase.NewItem("IsBotGrid").SetDec(rrbool(aPanelUnit.IsBotGrid()));
-                vCase.NewItem("IsTopUnit").SetDec(rrbool(aPanelUnit.IsTopUnit()));
-                vCase.NewItem("IsBotUnit").SetDec(rrbool(aPanelUnit.IsBotUnit()));
+                vCase.NewItem("IsTopGrid").SetDec(BoolToDec(aPanelUnit.IsTopGrid()));
+                vCase.NewItem("IsBotGrid").SetDec(BoolToDec(aPanelUnit.IsBotGrid()));
+                vCase.NewItem("IsTopUnit").SetDec(BoolToDec(aPanelUnit.IsTopUnit()));
+                vCase.NewItem("IsBotUnit").SetDec(BoolToDec(aPanelUnit.IsBotUnit()));
 
                 // GridPos is a computed value saved for output. SetPanelUnitCase does not read it
                 // back.
