@@ -88,7 +88,6 @@ namespace XMSTools
         public static TUCase GetWallPLFCase(WallPLF aClass)
         {
             TUCase X = new TUCase();
-            X = new TUCase();
             X.AddItem("FPLFLoadCase").SetInt(aClass.PLFLoadCaseIndex);
             X.AddItem("FFfs3").SetDec(aClass.Ffs3);
             X.AddItem("FFq2").SetDec(aClass.Fq2);
@@ -158,21 +157,21 @@ namespace XMSTools
             // back into its own type.
             X.AddItem("FormulaType").SetInt(System.Convert.ToInt32(aClass.UnitUnit));
             X.AddItem("DataID").SetInt(aClass.EntryId);
-            TUCase G = X.AddCase("Data");
+            TUCase DataCase = X.AddCase("Data");
 
-            TUCase U;
-            foreach(FormulaEntry F in aClass)
+            TUCase EntryCase;
+            foreach(FormulaEntry Entry in aClass)
             {
-                U = G.AddCase(i.ToString());
+                EntryCase = DataCase.AddCase(i.ToString());
 
-                U.AddItem("GridID").SetInt(F.GridID);
-                U.AddItem("UnitID").SetInt(F.UnitID);
-                U.AddItem("yint1").SetKNPM(F.yInt1);
-                U.AddItem("yint2").SetKNPM(F.yInt2);
-                U.AddItem("yint3").SetKNPM(F.yInt3);
-                U.AddItem("m1").SetDeg(F.m1);
-                U.AddItem("m2").SetDeg(F.m2);
-                U.AddItem("BS").SetStr(F.BS);
+                EntryCase.AddItem("GridID").SetInt(Entry.GridID);
+                EntryCase.AddItem("UnitID").SetInt(Entry.UnitID);
+                EntryCase.AddItem("yint1").SetKNPM(Entry.yInt1);
+                EntryCase.AddItem("yint2").SetKNPM(Entry.yInt2);
+                EntryCase.AddItem("yint3").SetKNPM(Entry.yInt3);
+                EntryCase.AddItem("m1").SetDeg(Entry.m1);
+                EntryCase.AddItem("m2").SetDeg(Entry.m2);
+                EntryCase.AddItem("BS").SetStr(Entry.BS);
 
                 i++;
             }
@@ -191,21 +190,21 @@ namespace XMSTools
 
             X.AddItem().SetInt(System.Convert.ToInt32(aClass.UnitUnit));
             X.AddItem().SetInt(aClass.EntryId);
-            TUCase G = X.AddCase();
+            TUCase DataCase = X.AddCase();
 
-            TUCase U;
-            foreach (FormulaEntry F in aClass)
+            TUCase EntryCase;
+            foreach (FormulaEntry Entry in aClass)
             {
-                U = G.AddCase(i.ToString());
+                EntryCase = DataCase.AddCase(i.ToString());
 
-                U.AddItem().SetInt(F.GridID);
-                U.AddItem().SetInt(F.UnitID);
-                U.AddItem().SetKNPM(F.yInt1);
-                U.AddItem().SetKNPM(F.yInt2);
-                U.AddItem().SetKNPM(F.yInt3);
-                U.AddItem().SetDeg(F.m1);
-                U.AddItem().SetDeg(F.m2);
-                U.AddItem().SetStr(F.BS);
+                EntryCase.AddItem().SetInt(Entry.GridID);
+                EntryCase.AddItem().SetInt(Entry.UnitID);
+                EntryCase.AddItem().SetKNPM(Entry.yInt1);
+                EntryCase.AddItem().SetKNPM(Entry.yInt2);
+                EntryCase.AddItem().SetKNPM(Entry.yInt3);
+                EntryCase.AddItem().SetDeg(Entry.m1);
+                EntryCase.AddItem().SetDeg(Entry.m2);
+                EntryCase.AddItem().SetStr(Entry.BS);
 
                 i++;
             }
