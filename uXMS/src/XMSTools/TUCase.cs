@@ -1015,36 +1015,36 @@ namespace XMSTools
             }
         }
 
-        void SaveXML_SaveNode(TUCase ANode, string tab, StreamWriter sb)
+        void SaveXML_SaveNode(TUCase ANode, string tab, StreamWriter writer)
         {
             // This renames the case in memory while saving, not just in the output.
             if (ANode.Name == "")
                 ANode.Name = "NoName"; //could break the xml if not literal name given
 
             // Names are written with XML escapes, which the XML reader turns back.
-            sb.Write("\n" + tab + "<N Id=\"" + System.Security.SecurityElement.Escape(ANode.Name) + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
+            writer.Write("\n" + tab + "<N Id=\"" + System.Security.SecurityElement.Escape(ANode.Name) + "\"" + " ICt=\"" + ANode.Items.Count + "\"" + " NCt=\"" + ANode.Cases.Count() + "\"");
 
             // A case with no items and no children is written as a self-closing element.
             if (ANode.Items.Count == 0 && ANode.Cases.Count == 0)
             {
-                sb.Write(" />");
+                writer.Write(" />");
                 return;
             }
 
-            sb.Write(">");
+            writer.Write(">");
 
             for (int i = 0; i < ANode.Items.Count; i++)
             {
                 // Every value is written as its text, so it loads back as a string.
-                sb.Write("\n" + tab + '\t' + "<I Id=\"" + System.Security.SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + Sanitize(Convert.ToString(ANode.Items[i].Val, System.Globalization.CultureInfo.InvariantCulture)) + "\"/>");
+                writer.Write("\n" + tab + '\t' + "<I Id=\"" + System.Security.SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + Sanitize(Convert.ToString(ANode.Items[i].Val, System.Globalization.CultureInfo.InvariantCulture)) + "\"/>");
             }
 
             for (int i = 0; i < ANode.Cases.Count; i++)
             {
-                SaveXML_SaveNode(ANode.Cases[i], tab + '\t', sb);
+                SaveXML_SaveNode(ANode.Cases[i], tab + '\t', writer);
             }
 
-            sb.Write("\n" + tab + "</N>\n");
+            writer.Write("\n" + tab + "</N>\n");
 
         }
 
@@ -1095,12 +1095,12 @@ namespace XMSTools
 
         public string GetXML()
         {
-            StringBuilder xmlTextWriter = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
 
-            xmlTextWriter.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-            SaveXML_SaveString(this, "", xmlTextWriter);
+            sb.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            SaveXML_SaveString(this, "", sb);
 
-            return xmlTextWriter.ToString();
+            return sb.ToString();
         }
 
         public String Name = String.Empty;
