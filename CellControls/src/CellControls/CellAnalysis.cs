@@ -23,17 +23,17 @@ namespace CellControls
         #region ScanForCell - Boolean check for a particular cell
         private static bool ScanForCell(Cell aCell, PNode aData, CellDefs global)
         {
-            if (aData.token == 13)
+            if (aData.token == ExcelParser.ExcelParser.PNCell)
             {
                 // Found a cell
                 try
                 {
                     PCellNode aDataRef = (PCellNode)aData;
-                    Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Var);
+                    Cell globalCell = CheckGlobal(aDataRef.Cell, global, CellType.Var);
                     // Both the reference and the worksheet are compared case-insensitively,
                     // against the resolved global cell rather than the raw reference.
-                    if (expectedResult.Ref.ToLower() == aCell.Ref.ToLower() &&
-                        expectedResult.Worksheet.ToLower() == aCell.Worksheet.ToLower())
+                    if (globalCell.Ref.ToLower() == aCell.Ref.ToLower() &&
+                        globalCell.Worksheet.ToLower() == aCell.Worksheet.ToLower())
                     {
                         return true;
                     }
@@ -68,16 +68,16 @@ namespace CellControls
         private static List<Cell> ScanForCells(PNode aData, CellDefs global, Excel.Workbook book, Excel.Worksheet homesheet)
         {
             List<Cell> RetList = new List<Cell>();
-            if (aData.token == 13)
+            if (aData.token == ExcelParser.ExcelParser.PNCell)
             {
                 // Found a cell
                 PCellNode aDataRef = (PCellNode)aData;
-                // A token 13 node is always cast to PCellNode here, and no exception is caught.
-                Cell expectedResult = CheckGlobal(aDataRef.Cell, global, CellType.Var);
-                RetList.Add(expectedResult);
+                // A cell node is always cast to PCellNode here, and no exception is caught.
+                Cell globalCell = CheckGlobal(aDataRef.Cell, global, CellType.Var);
+                RetList.Add(globalCell);
                 return RetList;
             }
-            if (aData.token == 21)
+            if (aData.token == ExcelParser.ExcelParser.PNCellRange)
             {
                 // bit crude but this implements the usual form :  D2048:I2050 - two cells or a range with a :
                 // simplest thing to do is to pick up the relevant text from the tree, even though the
@@ -92,21 +92,21 @@ namespace CellControls
                 // Reversed bounds (top above bottom, or left right of right) skip the loops, so
                 // such a range adds nothing. D2048:I2050 gives rows 2048 to 2050 and six columns,
                 // so 18 cells in row-major order.
-                for (int x = aTop; x <= aBottom; ++x)
-                    for (int y = aLeft; y <= aRight; ++y)
+                for (int row = aTop; row <= aBottom; ++row)
+                    for (int column = aLeft; column <= aRight; ++column)
                     {
-                        // The column index is passed as y - 1 to build the address, so the two
+                        // The column index is passed as column - 1 to build the address, so the two
                         // ExcelTools calls are used with an offset of one.
-                        string refAddress = ExcelTools.getColumnNameFromIndex(y - 1) + System.Convert.ToString(x);
+                        string refAddress = ExcelTools.getColumnNameFromIndex(column - 1) + System.Convert.ToString(row);
                         // A cell is added only for a sheet whose name matches OnlySheet exactly.
                         // If no sheet matches, the range contributes no cells.
                         foreach (Excel.Worksheet sheet in book.Worksheets)
                         {
                             if (sheet.Name == OnlySheet)
                             {
-                                Excel.Range dummyRange = (Excel.Range)sheet.get_Range(refAddress, System.Type.Missing);
-                                Cell expectedResult = CheckGlobal(dummyRange, global, CellType.Var);
-                                RetList.Add(expectedResult);
+                                Excel.Range cellRange = sheet.get_Range(refAddress, System.Type.Missing);
+                                Cell globalCell = CheckGlobal(cellRange, global, CellType.Var);
+                                RetList.Add(globalCell);
                             }
                         }
                     }
