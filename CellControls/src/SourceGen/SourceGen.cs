@@ -233,8 +233,8 @@ namespace SourceGen
             if (tracing.Contains(FunCell)) return new List<Cell>();
             tracing.Add(FunCell);
 
-            List<Cell> KList = new List<Cell>();
-            List<Cell> Temp = new List<Cell>();
+            List<Cell> Ordered = new List<Cell>();
+            List<Cell> Pending = new List<Cell>();
 
 
             FunProps props = (FunProps)FunCell.Props;
@@ -259,27 +259,27 @@ namespace SourceGen
                             // Recursion follows only Output cells and stops at one on the current
                             // path, so formulas that refer to each other reach the later
                             // circular-loop check.
-                            List<Cell> template = TraceTree(aCell, CD, book, tracing);
-                            foreach (Cell onecell in template)
+                            List<Cell> nested = TraceTree(aCell, CD, book, tracing);
+                            foreach (Cell onecell in nested)
                             {
                                 // List.Contains compares Cell references, so a cell reached by two
                                 // paths is added once only if both paths yield the same object.
-                                if (!KList.Contains(onecell))
+                                if (!Ordered.Contains(onecell))
                                 {
                                     if (onecell.Type == CellType.Fun)
                                     {
-                                        if (CellReady(onecell, KList, book, CD))
+                                        if (CellReady(onecell, Ordered, book, CD))
                                         {
-                                            KList.Add(onecell);
+                                            Ordered.Add(onecell);
                                         }
                                         else
                                         {
-                                            Temp.Add(onecell);
+                                            Pending.Add(onecell);
                                         }
                                     }
                                     else
                                     {
-                                        KList.Add(onecell);
+                                        Ordered.Add(onecell);
                                     }
                                 }
                             }
@@ -290,19 +290,19 @@ namespace SourceGen
             }
             tracing.Remove(FunCell);
 
-            // Cells whose arguments were not yet in KList are retried until a full pass adds none;
+            // Cells whose arguments were not yet in Ordered are retried until a full pass adds none;
             // a pass with no progress means the remaining cells depend on each other, so the loop
             // stops and those cells are left out of the result.
-            while (Temp.Count > 0)
+            while (Pending.Count > 0)
             {
-                int start = Temp.Count;
+                int start = Pending.Count;
                 int i = 0;
-                while (i < Temp.Count)
+                while (i < Pending.Count)
                 {
-                    if (CellReady(Temp[i], KList, book, CD))
+                    if (CellReady(Pending[i], Ordered, book, CD))
                     {
-                        KList.Add(Temp[i]);
-                        Temp.Remove(Temp[i]);
+                        Ordered.Add(Pending[i]);
+                        Pending.Remove(Pending[i]);
                     }
                     else
                     {
@@ -310,7 +310,7 @@ namespace SourceGen
                     }
                 }
 
-                if (start == Temp.Count)
+                if (start == Pending.Count)
                 {
                     System.Windows.Forms.MessageBox.Show("Circular loop detected!");
                     break;
@@ -329,18 +329,18 @@ namespace SourceGen
                     {
                         if (aCell.Type == CellType.Var)
                         {
-                            DoAdd(ref KList, aCell);
+                            DoAdd(ref Ordered, aCell);
                         }
                     }
                 }
             }
 
 
-            // The traced cell is always appended last; every generator relies on KList.Last()
+            // The traced cell is always appended last; every generator relies on Ordered.Last()
             // being FunCell.
-            KList.Add(FunCell);
+            Ordered.Add(FunCell);
 
-            return KList;
+            return Ordered;
 
         }
 
@@ -545,9 +545,9 @@ namespace SourceGen
                             string result = (ExcelTools.getColumnNameFromIndex(icol - 1) + Convert.ToString(irow));
                             // Cells are added only when a sheet with that exact name exists; with
                             // no such sheet the range simply disappears from the node.
-                            foreach (Worksheet awork in book.Worksheets)
+                            foreach (Worksheet sheet in book.Worksheets)
                             {
-                                if (awork.Name == sheetname)
+                                if (sheet.Name == sheetname)
                                 {
                                     PNode newnode = new PNode(aNode, "Cell", 0, aNode.FinishPos - aNode.StartPos);
                                     newnode.token = PNCell;
@@ -676,33 +676,33 @@ namespace SourceGen
 
 
 
-            List<Cell> KList = TraceTree(FunCell, CD, book);
-            if (KList == null) return "";
+            List<Cell> Ordered = TraceTree(FunCell, CD, book);
+            if (Ordered == null) return "";
 
             // The final method is renamed "Method<name>" so its emitted expression assigns to that
             // name. The name is put back after the body is built, because the Props object is
             // shared with the sheet model.
-            string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
-            KList[KList.Count - 1].Props.Name = NewName;
+            string FinishName = Ordered.Last().Name;
+            string NewName = "Method" + Ordered.Last().Name.Replace(" ", "_");
+            Ordered[Ordered.Count - 1].Props.Name = NewName;
 
 
 
-            for (int i = 0; i < KList.Count; i++)
+            for (int i = 0; i < Ordered.Count; i++)
             {
-                if (KList[i].Type == CellType.Fun)
+                if (Ordered[i].Type == CellType.Fun)
                 {
-                    Body += Gen_VBA_Fun(KList[i], book, CD) + "\n";
+                    Body += Gen_VBA_Fun(Ordered[i], book, CD) + "\n";
                 }
                 else
                 {
-                    Body += Gen_VBA_Var(KList[i], book) + "\n";
+                    Body += Gen_VBA_Var(Ordered[i], book) + "\n";
                 }
             }
 
-            KList.Last().Props.Name = FinishName;
+            Ordered.Last().Props.Name = FinishName;
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 if (Arguments == "")
                 {
@@ -902,26 +902,26 @@ namespace SourceGen
             string Body = "";
             string Values = "";
 
-            List<Cell> KList = TraceTree(FunCell, CD, book);
-            if (KList == null) return "";
+            List<Cell> Ordered = TraceTree(FunCell, CD, book);
+            if (Ordered == null) return "";
             Generation.SetProgress("Rendering code..", 90);
-            string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
-            KList[KList.Count - 1].Props.Name = NewName;
+            string FinishName = Ordered.Last().Name;
+            string NewName = "Method" + Ordered.Last().Name.Replace(" ", "_");
+            Ordered[Ordered.Count - 1].Props.Name = NewName;
 
 
 
             // The last cell, FunCell, is skipped here because Gen_CS_Return emits it as the return
             // statement.
-            for (int i = 0; i < KList.Count - 1; i++)
+            for (int i = 0; i < Ordered.Count - 1; i++)
             {
-                if (KList[i].Type == CellType.Fun)
+                if (Ordered[i].Type == CellType.Fun)
                 {
-                    Body += Gen_CS_Fun(KList[i], book, CD) + "\n";
+                    Body += Gen_CS_Fun(Ordered[i], book, CD) + "\n";
                 }
                 else
                 {
-                    Body += Gen_CS_Var(KList[i], book) + "\n";
+                    Body += Gen_CS_Var(Ordered[i], book) + "\n";
                 }
             }
 
@@ -929,12 +929,12 @@ namespace SourceGen
 
             // The name must be restored before Gen_CS_Return, so that the return comment shows the
             // original name.
-            KList.Last().Props.Name = FinishName;
-            Body += Gen_CS_Return(KList.Last(), book, CD);
+            Ordered.Last().Props.Name = FinishName;
+            Body += Gen_CS_Return(Ordered.Last(), book, CD);
 
 
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 if (Arguments == "")
                 {
@@ -950,7 +950,7 @@ namespace SourceGen
             // Test arguments are the cells' current displayed text. Empty becomes 0, and TRUE or
             // FALSE become 1 or 0. Any other text, such as a formatted number, is copied exactly
             // as shown.
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 string temp = ((Range)C.CellRef).Text;
                 if (temp == "") { temp = "0"; }
@@ -993,46 +993,46 @@ namespace SourceGen
             string Outputs = "";
             string Values = "";
 
-            List<Cell> KList = TraceTree(FunCell, CD, book);
-            if (KList == null) return "";
+            List<Cell> Ordered = TraceTree(FunCell, CD, book);
+            if (Ordered == null) return "";
 
 
             Generation.SetProgress("Structuring Code", 60);
 
-            string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
+            string FinishName = Ordered.Last().Name;
+            string NewName = "Method" + Ordered.Last().Name.Replace(" ", "_");
 
             // Unlike Gen_CSharp, FunCell is not renamed here and is emitted as an output
             // assignment, so the Outputs record carries it under its own name as a bool.
-            for (int i = 0; i < KList.Count; i++)
+            for (int i = 0; i < Ordered.Count; i++)
             {
-                if (KList[i].Type == CellType.Fun)
+                if (Ordered[i].Type == CellType.Fun)
                 {
-                    Body += Gen_CS_Fun_Struct(KList[i], book, CD) + "\n";
+                    Body += Gen_CS_Fun_Struct(Ordered[i], book, CD) + "\n";
                 }
                 else
                 {
-                    Body += Gen_CS_Var(KList[i], book) + "\n";
+                    Body += Gen_CS_Var(Ordered[i], book) + "\n";
                 }
             }
 
             Generation.SetProgress("Rendering Code", 70);
 
-            KList.Last().Props.Name = FinishName;
+            Ordered.Last().Props.Name = FinishName;
 
             // Cells that are not outputs become input fields; the test body below only assigns
             // those whose type is exactly Input.
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 if (C.Type != CellType.Fun)
                 {
                     Inputs += "public double " + C.Name.Replace(" ", "_") + ";\n";
                 }
             }
-            // The break relies on FunCell being last, and on it appearing only once in KList.
-            foreach (Cell C in KList)
+            // The break relies on FunCell being last, and on it appearing only once in Ordered.
+            foreach (Cell C in Ordered)
             {
-                if (C == KList.Last())
+                if (C == Ordered.Last())
                 {
                     break;
                 }
@@ -1041,11 +1041,11 @@ namespace SourceGen
                     Outputs += "public double " + C.Name.Replace(" ", "_") + ";\n";
                 }
             }
-            Outputs += "public bool " + KList.Last().Name.Replace(" ", "_") + ";\n";
+            Outputs += "public bool " + Ordered.Last().Name.Replace(" ", "_") + ";\n";
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
-                if (C == KList.Last())
+                if (C == Ordered.Last())
                 {
                     break;
                 }
@@ -1063,14 +1063,14 @@ namespace SourceGen
 
             // The expected value is the final cell's displayed text, placed directly into the ==
             // comparison in the test; TRUE or FALSE becomes the C# literal.
-            string temp2 = ((Range)KList.Last().CellRef).Text;
-            if (temp2 == "TRUE") { temp2 = "true"; }
-            if (temp2 == "FALSE") { temp2 = "false"; }
+            string expected = ((Range)Ordered.Last().CellRef).Text;
+            if (expected == "TRUE") { expected = "true"; }
+            if (expected == "FALSE") { expected = "false"; }
             Generation.SetProgress("Formatting", 90);
 
 
 
-            FuncTemplate = string.Format(FuncTemplate, NewName, Arguments, Body, Values, Inputs, Outputs, temp2, KList.Last().Name.Replace(" ", "_"));
+            FuncTemplate = string.Format(FuncTemplate, NewName, Arguments, Body, Values, Inputs, Outputs, expected, Ordered.Last().Name.Replace(" ", "_"));
 
             Generation.SetProgress("Generation Complete", 100);
             return FuncTemplate;
@@ -1213,38 +1213,38 @@ namespace SourceGen
             string Body = "";
             string Values = "";
 
-            List<Cell> KList = TraceTree(FunCell, CD, book);
-            if (KList == null) return "";
+            List<Cell> Ordered = TraceTree(FunCell, CD, book);
+            if (Ordered == null) return "";
             Generation.SetProgress("Rendering code..", 90);
 
 
-            string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
-            KList[KList.Count - 1].Props.Name = NewName;
+            string FinishName = Ordered.Last().Name;
+            string NewName = "Method" + Ordered.Last().Name.Replace(" ", "_");
+            Ordered[Ordered.Count - 1].Props.Name = NewName;
 
 
 
             // Unlike Gen_CSharp, this loop includes the renamed final cell, so its result is
             // assigned to Method<name>.
-            for (int i = 0; i < KList.Count; i++)
+            for (int i = 0; i < Ordered.Count; i++)
             {
-                if (KList[i].Type == CellType.Fun)
+                if (Ordered[i].Type == CellType.Fun)
                 {
-                    Body += Gen_Delphi_Fun(KList[i], book, CD) + "\n";
+                    Body += Gen_Delphi_Fun(Ordered[i], book, CD) + "\n";
                 }
                 else
                 {
-                    Body += Gen_Delphi_Var(KList[i], book) + "\n";
+                    Body += Gen_Delphi_Var(Ordered[i], book) + "\n";
                 }
             }
 
 
 
-            KList.Last().Props.Name = FinishName;
+            Ordered.Last().Props.Name = FinishName;
 
 
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 if (Arguments == "")
                 {
@@ -1257,7 +1257,7 @@ namespace SourceGen
 
             }
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 string temp = ((Range)C.CellRef).Text;
                 if (temp == "") { temp = "0"; }
@@ -1298,38 +1298,38 @@ namespace SourceGen
             string Outputs = "";
             string Values = "";
 
-            List<Cell> KList = TraceTree(FunCell, CD, book);
-            if (KList == null) return "";
+            List<Cell> Ordered = TraceTree(FunCell, CD, book);
+            if (Ordered == null) return "";
             Generation.SetProgress("Rendering code..", 90);
 
 
-            string FinishName = KList.Last().Name;
-            string NewName = "Method" + KList.Last().Name.Replace(" ", "_");
+            string FinishName = Ordered.Last().Name;
+            string NewName = "Method" + Ordered.Last().Name.Replace(" ", "_");
 
-            for (int i = 0; i < KList.Count; i++)
+            for (int i = 0; i < Ordered.Count; i++)
             {
-                if (KList[i].Type == CellType.Fun)
+                if (Ordered[i].Type == CellType.Fun)
                 {
-                    Body += Gen_Delphi_Fun_Struct(KList[i], book, CD) + "\n";
+                    Body += Gen_Delphi_Fun_Struct(Ordered[i], book, CD) + "\n";
                 }
                 else
                 {
-                    Body += Gen_Delphi_Var(KList[i], book) + "\n";
+                    Body += Gen_Delphi_Var(Ordered[i], book) + "\n";
                 }
             }
 
-            KList.Last().Props.Name = FinishName;
+            Ordered.Last().Props.Name = FinishName;
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
                 if (C.Type != CellType.Fun)
                 {
                     Inputs += C.Name.Replace(" ", "_") + ": double;\n";
                 }
             }
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
-                if (C == KList.Last())
+                if (C == Ordered.Last())
                 {
                     break;
                 }
@@ -1338,11 +1338,11 @@ namespace SourceGen
                     Outputs +=  C.Name.Replace(" ", "_") + ": double;\n";
                 }
             }
-            Outputs += KList.Last().Name.Replace(" ", "_") + ":boolean;\n";
+            Outputs += Ordered.Last().Name.Replace(" ", "_") + ":boolean;\n";
 
-            foreach (Cell C in KList)
+            foreach (Cell C in Ordered)
             {
-                if (C == KList.Last())
+                if (C == Ordered.Last())
                 {
                     break;
                 }
@@ -1357,11 +1357,11 @@ namespace SourceGen
             }
 
 
-            string temp2 = ((Range)KList.Last().CellRef).Text;
+            string expected = ((Range)Ordered.Last().CellRef).Text;
             
             
 
-            FuncTemplate = string.Format(FuncTemplate, NewName, Arguments, Body, Values, Inputs, Outputs, temp2, KList.Last().Name.Replace(" ", "_"));
+            FuncTemplate = string.Format(FuncTemplate, NewName, Arguments, Body, Values, Inputs, Outputs, expected, Ordered.Last().Name.Replace(" ", "_"));
 
             Generation.SetProgress("Generation Complete",100);
             return FuncTemplate;
