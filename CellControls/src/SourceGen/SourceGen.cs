@@ -70,7 +70,7 @@ namespace SourceGen
                 {
                     foreach (Argument a in HandleProps.Arguments)
                     {
-                        string ARef = a.Reference.Replace("$", "").ToLower(); ;
+                        string ARef = a.Reference.Replace("$", "").ToLower();
                         if (ARef == full)
                         {
                             return a.Name.Replace(' ', '_');
@@ -138,7 +138,7 @@ namespace SourceGen
                 {
                     foreach (Argument a in HandleProps.Arguments)
                     {
-                        string ARef = a.Reference.Replace("$", "").ToLower(); ;
+                        string ARef = a.Reference.Replace("$", "").ToLower();
                         if (ARef == full)
                         {
                             return a.Name.Replace(' ', '_');
@@ -540,9 +540,8 @@ namespace SourceGen
                         for (int icol = startcol; icol <= endcol; icol++)
                         {
 
-                            // getIndexFromColumn looks to be 1-based and getColumnNameFromIndex
-                            // 0-based, hence icol - 1.
-                            string result = (ExcelTools.getColumnNameFromIndex(icol - 1) + Convert.ToString(irow));
+                            // getIndexFromColumn counts A as 2 and getColumnNameFromIndex counts A
+                            // as 1, hence icol - 1.
                             // Cells are added only when a sheet with that exact name exists; with
                             // no such sheet the range simply disappears from the node.
                             foreach (Worksheet sheet in book.Worksheets)
@@ -610,7 +609,7 @@ namespace SourceGen
             trans_Sum = true;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
 
             // HandleProps and HandleCd are static state read by the HandleCell callback, so they
             // must be set before flattening, and concurrent generation would clash.
@@ -630,7 +629,7 @@ namespace SourceGen
             trans_Sum = true;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             HandleProps = props;
             HandleCd = CD;
             Body = Flatten.VBExpression(node, HandleCell);
@@ -646,22 +645,12 @@ namespace SourceGen
             FunProps props = (FunProps)FunCell.Props;
 
 
-            string result = GenerateVB_Expression(props, book, CD);
-
-
-
-            return result;
+            return GenerateVB_Expression(props, book, CD);
         }
 
         public static string Gen_VBA_Var(Cell VarCell, Workbook book)
         {
-            string Body;
-
-            Body = "'Variable: " + VarCell.Name + " = " + ((Range)(VarCell.CellRef)).Text + " - " + VarCell.Props.Desc;
-
-
-
-            return Body;
+            return "'Variable: " + VarCell.Name + " = " + VarCell.CellRef.Text + " - " + VarCell.Props.Desc;
         }
 
 
@@ -739,7 +728,7 @@ namespace SourceGen
             trans_Arc = false;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             HandleProps = props;
             HandleCd = CD;
             Body = Flatten.VBExpression(node, HandleCell);
@@ -772,7 +761,7 @@ namespace SourceGen
             trans_Arc = false;
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
 
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             HandleProps = props;
             HandleCd = CD;
             Body = Flatten.VBExpression(node, HandleCell_Struct);
@@ -805,7 +794,7 @@ namespace SourceGen
             trans_Arc = false;
 
             PNode node = ExcelParser.ExcelParser.ParseText(props.Formula);
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             
             HandleProps = props;
             HandleCd = CD;
@@ -838,7 +827,7 @@ namespace SourceGen
             string result = GenerateCS_Expression(props, book, CD);
 
 
-            Body = "//Function: " + FunCell.Name +" = "+((Range)FunCell.CellRef).Text + " - " + FunCell.Props.Desc + "\n" + result;
+            Body = "//Function: " + FunCell.Name +" = "+FunCell.CellRef.Text + " - " + FunCell.Props.Desc + "\n" + result;
 
 
             return Body;
@@ -854,7 +843,7 @@ namespace SourceGen
 
 
 
-            Body = "//Function: " + FunCell.Name + " = " + ((Range)FunCell.CellRef).Text + " - " + FunCell.Worksheet + "!" + FunCell.Ref.Replace("$", "") + " " + FunCell.Props.Desc+"\n" + "output." + result;
+            Body = "//Function: " + FunCell.Name + " = " + FunCell.CellRef.Text + " - " + FunCell.Worksheet + "!" + FunCell.Ref.Replace("$", "") + " " + FunCell.Props.Desc+"\n" + "output." + result;
 
 
             return Body;
@@ -871,7 +860,7 @@ namespace SourceGen
 
 
 
-            Body = "//RETURN: " + FunCell.Name + " = " + ((Range)FunCell.CellRef).Text +" - " + FunCell.Props.Desc+"\n"+ result;
+            Body = "//RETURN: " + FunCell.Name + " = " + FunCell.CellRef.Text +" - " + FunCell.Props.Desc+"\n"+ result;
 
 
             return Body;
@@ -880,13 +869,7 @@ namespace SourceGen
 
         public static string Gen_CS_Var(Cell VarCell, Workbook book)
         {
-            string Body;
-
-            Body = "//Variable: " + VarCell.Name + " = " + ((Range)(VarCell.CellRef)).Text + " - " +  VarCell.Worksheet+"!"+ VarCell.Ref.Replace("$","") +" " +VarCell.Props.Desc;
-
-
-
-            return Body;
+            return "//Variable: " + VarCell.Name + " = " + VarCell.CellRef.Text + " - " +  VarCell.Worksheet+"!"+ VarCell.Ref.Replace("$","") +" " +VarCell.Props.Desc;
         }
 
 
@@ -952,7 +935,7 @@ namespace SourceGen
             // as shown.
             foreach (Cell C in Ordered)
             {
-                string temp = ((Range)C.CellRef).Text;
+                string temp = C.CellRef.Text;
                 if (temp == "") { temp = "0"; }
                 if (temp == "TRUE") { temp = "1"; }
                 if (temp == "FALSE") { temp = "0"; }
@@ -1051,7 +1034,7 @@ namespace SourceGen
                 }
                 if (C.Type == CellType.Var)
                 {
-                    string temp = ((Range)C.CellRef).Text;
+                    string temp = C.CellRef.Text;
                     if (temp == "") { temp = "0"; }
                     if (temp == "TRUE") { temp = "1"; }
                     if (temp == "FALSE") { temp = "0"; }
@@ -1063,7 +1046,7 @@ namespace SourceGen
 
             // The expected value is the final cell's displayed text, placed directly into the ==
             // comparison in the test; TRUE or FALSE becomes the C# literal.
-            string expected = ((Range)Ordered.Last().CellRef).Text;
+            string expected = Ordered.Last().CellRef.Text;
             if (expected == "TRUE") { expected = "true"; }
             if (expected == "FALSE") { expected = "false"; }
             Generation.SetProgress("Formatting", 90);
@@ -1101,7 +1084,7 @@ namespace SourceGen
             trans_const_Pi = true;
             trans_Arc = true;
             trans_And = true;
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             trans_Arc = false;
             trans_const_Pi = false;
             trans_Colon = false;
@@ -1134,7 +1117,7 @@ namespace SourceGen
             trans_const_Pi = true;
             trans_Arc = true;
             trans_And = true;
-            node = TransformNodes(node, book, ((Range)props.parent.CellRef).Worksheet);
+            node = TransformNodes(node, book, props.parent.CellRef.Worksheet);
             trans_Arc = false;
             trans_const_Pi = false;
             trans_Colon = false;
@@ -1158,12 +1141,8 @@ namespace SourceGen
         {
             FunProps props = (FunProps)FunCell.Props;
 
-            string Body = "//Function: " + FunCell.Name + " = " + ((Range)FunCell.CellRef).Text + " - " + FunCell.Worksheet + "!" + FunCell.Ref.Replace("$", "") + " " + FunCell.Props.Desc + "\n" ;
-            string result = GenerateDelphi_Expression_Struct(props, book, CD);
-
-
-
-            Body = Body + result;
+            string Body = "//Function: " + FunCell.Name + " = " + FunCell.CellRef.Text + " - " + FunCell.Worksheet + "!" + FunCell.Ref.Replace("$", "") + " " + FunCell.Props.Desc + "\n" ;
+            Body = Body + GenerateDelphi_Expression_Struct(props, book, CD);
 
 
             return Body;
@@ -1173,12 +1152,8 @@ namespace SourceGen
         {
             FunProps props = (FunProps)FunCell.Props;
 
-            string Body = "//Function: " + FunCell.Name + " = " + ((Range)FunCell.CellRef).Text + " - " + FunCell.Props.Desc + "\n";
-            string result = GenerateDelphi_Expression(props, book, CD);
-
-
-
-            Body = Body + result;
+            string Body = "//Function: " + FunCell.Name + " = " + FunCell.CellRef.Text + " - " + FunCell.Props.Desc + "\n";
+            Body = Body + GenerateDelphi_Expression(props, book, CD);
 
 
             return Body;
@@ -1190,13 +1165,7 @@ namespace SourceGen
 
         public static string Gen_Delphi_Var(Cell VarCell, Workbook book)
         {
-            string Body;
-
-            Body = "//Variable: " + VarCell.Name + " = " + ((Range)(VarCell.CellRef)).Text + " - " + VarCell.Worksheet + "!" + VarCell.Ref.Replace("$", "") + " " + VarCell.Props.Desc;
-
-
-
-            return Body;
+            return "//Variable: " + VarCell.Name + " = " + VarCell.CellRef.Text + " - " + VarCell.Worksheet + "!" + VarCell.Ref.Replace("$", "") + " " + VarCell.Props.Desc;
         }
 
 
@@ -1259,7 +1228,7 @@ namespace SourceGen
 
             foreach (Cell C in Ordered)
             {
-                string temp = ((Range)C.CellRef).Text;
+                string temp = C.CellRef.Text;
                 if (temp == "") { temp = "0"; }
                 if (temp == "TRUE") { temp = "1"; }
                 if (temp == "FALSE") { temp = "0"; }
@@ -1348,7 +1317,7 @@ namespace SourceGen
                 }
                 if (C.Type == CellType.Var)
                 {
-                    string temp = ((Range)C.CellRef).Text;
+                    string temp = C.CellRef.Text;
                     if (temp == "") { temp = "0"; }
                     if (temp == "TRUE") { temp = "1"; }
                     if (temp == "FALSE") { temp = "0"; }
@@ -1357,7 +1326,7 @@ namespace SourceGen
             }
 
 
-            string expected = ((Range)Ordered.Last().CellRef).Text;
+            string expected = Ordered.Last().CellRef.Text;
             
             
 
