@@ -22,7 +22,7 @@ namespace SourceGen
         public static bool trans_const_Pi = false;
         public static bool trans_Arc = false;
         public static bool trans_And = false;
-        public static bool trans_Abs = false;
+        public static bool trans_Sqrt = false;
         public static bool useglobal = false;
 
         private static CellDefs HandleCd = null;
@@ -486,9 +486,8 @@ namespace SourceGen
                       }
                   }
 
-                 if(trans_Abs)
+                 if(trans_Sqrt)
                  {
-                     // This is under trans_Abs, but it renames sqrt, not abs.
                      if (aNode.Nodes[0].text.ToLower() == "sqrt")
                     {
                         aNode.Nodes[0].text = "SQRTFun";
