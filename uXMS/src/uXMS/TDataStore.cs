@@ -229,7 +229,7 @@ namespace uXMS
         /// <summary>
         /// Read Double from Stream and return Value
         /// </summary>
-        public Double Readdouble()
+        public Double ReadDouble()
         {
             Stream.Read(buffer, 0, 8);
             return BitConverter.ToDouble(buffer, 0);

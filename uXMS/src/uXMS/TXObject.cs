@@ -206,7 +206,7 @@ namespace uXMS
         public void WriteBackStreams()
         {
             Int32 I;
-            TXms Main = (TXms)this.Host;
+            TXms Main = this.Host;
             Main.Datafile.Stream.Position = Main.Datafile.Stream.Length;
             for (I = 0; I < Streams.Count(); I++)
             {
@@ -220,8 +220,8 @@ namespace uXMS
         {
             TFileStore Main = this.Host.Datafile;
             AStream.Position = (Index.Offset + Index.Length) - 8;
-            var SStart = Main.ReadInt64();
-            AStream.Position = Index.Offset + Index.Length - SStart - 8;
+            var HeaderLength = Main.ReadInt64();
+            AStream.Position = Index.Offset + Index.Length - HeaderLength - 8;
             var Ct = Main.ReadInteger();
             Streams = new List<TXStream>();
             for (int A=0; A < Ct; A++)
@@ -309,20 +309,20 @@ namespace uXMS
         public Int32 SetFile(String Filename)
         {
             Int32 Result;
-            Stream Gile = null;
+            Stream SourceFile = null;
             try
             {
-                Gile = new FileStream(Filename, FileMode.Open, FileAccess.Read);
-                Result = this.SetStream(Gile, 0, Gile.Length);
+                SourceFile = new FileStream(Filename, FileMode.Open, FileAccess.Read);
+                Result = this.SetStream(SourceFile, 0, SourceFile.Length);
                 this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Name = Path.GetFileName(Filename);
                 this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Filename = this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Name;
                 this.Host.StreamLib.Streams[this.Host.StreamLib.Streams.Count() - 1].Path = Path.GetDirectoryName(Filename);
             }
             finally
             {
-                if (Gile != null)
+                if (SourceFile != null)
                 {
-                    Gile.Close();
+                    SourceFile.Close();
                 }
             }
             return Result;
@@ -575,7 +575,7 @@ namespace uXMS
                         break;
                     case XType.XDouble:
                         this.Host.Memory.Stream.Position = this.Offset;
-                        Result = this.Host.Memory.Readdouble();
+                        Result = this.Host.Memory.ReadDouble();
                         break;
                     case XType.XBoolean:
                         Result = Convert.ToDouble(this.GetBool());
@@ -597,17 +597,16 @@ namespace uXMS
                 {
                     Int32 StreamID = this.GetStreamID();
                     Int32 I;
-                    Boolean Gasp = false;
-                    Gasp = false;
+                    Boolean StreamFound = false;
                     for (I = 0; I < this.Host.StreamLib.Streams.Count(); I++)
                     {
                         if (this.Host.StreamLib.Streams[I].ID == StreamID)
                         {
                             this.Host.StreamLib.ReadStream(I, AStream);
-                            Gasp = true;
+                            StreamFound = true;
                         }
                     }
-                    Result = Gasp;
+                    Result = StreamFound;
                 }
             }
             catch (Exception e)
@@ -668,16 +667,15 @@ namespace uXMS
             {
                 Int32 I;
                 Int32 StreamID = this.GetStreamID();
-                Boolean Gasp = false;
-                Gasp = false;
+                Boolean StreamFound = false;
                 for (I = 0; I < this.Host.StreamLib.Streams.Count(); I++)
                 {
                     if (this.Host.StreamLib.Streams[I].ID == StreamID)
                     {
-                        Gasp = true;
+                        StreamFound = true;
                     }
                 }
-                Result = Gasp;
+                Result = StreamFound;
             }
             catch (Exception e)
             {
