@@ -49,8 +49,7 @@ namespace NodeBuffer
                 {
                     // The final separator is dropped so that Split does not produce a trailing
                     // empty name. An empty file gives an array containing one empty string.
-                    string temp = Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
-                    return temp.Split(new char[] { '\0' });
+                    return Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0)).Split(new char[] { '\0' });
                 }
             }
         }
@@ -65,8 +64,7 @@ namespace NodeBuffer
 
                 if (size < maxsize - 2)
                 {
-                    String temp = Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0));
-                    return temp.Split(new char[] { '\0' });
+                    return Encoding.Default.GetString(bytes, 0, size - (size > 0 ? 1 : 0)).Split(new char[] { '\0' });
                 }
             }
         }

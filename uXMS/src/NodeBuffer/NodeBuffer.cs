@@ -101,15 +101,15 @@ namespace NodeBuffer
 		
 		public bool SaveIniFile(String aFilename)
 		{
-			StringBuilder stack = new StringBuilder();
+			StringBuilder iniText = new StringBuilder();
 			foreach (var aSectionNode in _root.Children)
 			{		
-				stack.Append("["+aSectionNode.Name+"]");
-				stack.AppendLine();
+				iniText.Append("["+aSectionNode.Name+"]");
+				iniText.AppendLine();
 				foreach (var aEntryNode in aSectionNode.Children)
 				{
-					stack.Append(aEntryNode.Name+"="+aEntryNode.Value);
-					stack.AppendLine();
+					iniText.Append(aEntryNode.Name+"="+aEntryNode.Value);
+					iniText.AppendLine();
 				}
 			}
 			
@@ -117,9 +117,9 @@ namespace NodeBuffer
 			if (File.Exists(aFilename)==true)
 				File.Delete(aFilename);
 			
-			using (StreamWriter stateiFile = new StreamWriter(aFilename))
+			using (StreamWriter iniWriter = new StreamWriter(aFilename))
 			{
-				stateiFile.Write(stack.ToString());
+				iniWriter.Write(iniText.ToString());
 			}
 			return true;
 		
