@@ -121,7 +121,7 @@ namespace uXMS
         {
             return 0;
         }
-        public void ExtractFile(string AOutFile,Int32 AStream)
+        public void ExtractFile(string AOutFile,Int32 AIndex)
         {
             if (File.Exists(AOutFile))
             {
@@ -130,7 +130,7 @@ namespace uXMS
             FileStream fout = new FileStream(AOutFile, FileMode.Create);
             try
             {
-                ReadStream(AStream, fout);
+                ReadStream(AIndex, fout);
             }
             finally
             {

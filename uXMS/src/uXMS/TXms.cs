@@ -514,9 +514,9 @@ namespace uXMS
         }
 
         /// <summary>
-        /// AStream is a list position, not a stream ID. Use ExtractFileByID when holding an ID.
+        /// AIndex is a list position, not a stream ID. Use ExtractFileByID when holding an ID.
         /// </summary>
-        public void ExtractFile(string AOutFile, int AStream) //AStream is a StreamIndex
+        public void ExtractFile(string AOutFile, int AIndex) //AIndex is a StreamIndex
         {
             if (File.Exists(AOutFile))
                 File.Delete(AOutFile);
@@ -524,7 +524,7 @@ namespace uXMS
             FileStream stream = new FileStream(AOutFile, FileMode.Create);
             try
             {
-                ReadStream(AStream, stream);
+                ReadStream(AIndex, stream);
             }
             finally
             {
