@@ -321,33 +321,33 @@ namespace uXMS
         /// Writes one node as an N element with its item and child counts. It emits a self-closing
         /// tag when the node has neither items nor children. Names and values are XML-escaped.
         /// </summary>
-        public void SaveXML_SaveNode(TXNode ANode, string tab, StreamWriter sb)
+        public void SaveXML_SaveNode(TXNode ANode, string tab, StreamWriter writer)
         {
             if (ANode.Name == "")
             {
                 // An empty name is replaced on the node itself, not only in the output.
                 ANode.Name = "NoName";
             }
-            sb.Write("\n" + tab + "<N Id=\"" + SecurityElement.Escape(ANode.Name) + "\" ICt=\"" + ANode.Items.Count.ToString() + "\" NCt=\"" + ANode.Nodes.Count() + "\"");
+            writer.Write("\n" + tab + "<N Id=\"" + SecurityElement.Escape(ANode.Name) + "\" ICt=\"" + ANode.Items.Count.ToString() + "\" NCt=\"" + ANode.Nodes.Count() + "\"");
             if ((ANode.ItemCount() == 0) && (ANode.NodeCount() == 0))
             {
-                sb.Write(" />");
+                writer.Write(" />");
                 return;
             }
             else
             {
-                sb.Write(">");
+                writer.Write(">");
             }
 
             for (int i = 0; i < ANode.Items.Count; ++i)
             {
-                sb.Write("\n" + tab + "\t<I Id=\"" + SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + SecurityElement.Escape(ANode.Items[i].GetString()) + "\"/>");
+                writer.Write("\n" + tab + "\t<I Id=\"" + SecurityElement.Escape(ANode.Items[i].Name) + "\" Val=\"" + SecurityElement.Escape(ANode.Items[i].GetString()) + "\"/>");
             }
             for (int i = 0; i < ANode.Nodes.Count; ++i)
             {
-                SaveXML_SaveNode(ANode.Nodes[i], tab + "\t", sb);
+                SaveXML_SaveNode(ANode.Nodes[i], tab + "\t", writer);
             }
-            sb.Write("\n" + tab + "</N>\n");
+            writer.Write("\n" + tab + "</N>\n");
         }
 
         /// <summary>
