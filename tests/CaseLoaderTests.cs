@@ -260,9 +260,9 @@ namespace Tests
             Assert.Equal(25.0, (double)uCDims.Convert(0.25, "Decimal", "Percentage"), 9);
             Assert.Equal("text", uCDims.Convert("text", 16, 0, 3));
             Assert.Equal(0, uCDims.Convert("text", 0, 0, 4));
-            Assert.Equal((1, 0), (uCDims.GetUnit("foot"), uCDims.GetUnitDIm("Foot")));
-            Assert.Equal((0, 17), (uCDims.GetUnit(""), uCDims.GetUnitDIm("")));
-            Assert.Equal((-1, -1), (uCDims.GetUnit("Furlong"), uCDims.GetUnitDIm("Furlong")));
+            Assert.Equal((1, 0), (uCDims.GetUnit("foot"), uCDims.GetUnitDim("Foot")));
+            Assert.Equal((0, 17), (uCDims.GetUnit(""), uCDims.GetUnitDim("")));
+            Assert.Equal((-1, -1), (uCDims.GetUnit("Furlong"), uCDims.GetUnitDim("Furlong")));
             Assert.Equal(12, uCDims.GetDim("Angles"));
 
             // Items convert from the unit they were set in to the unit their getter asks for.

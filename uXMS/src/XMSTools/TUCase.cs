@@ -1155,7 +1155,7 @@ namespace XMSTools
             return i;
         }
 
-        public static int GetUnitDIm(String AUnit)
+        public static int GetUnitDim(String AUnit)
         {
             int i;
             // An empty unit name defaults to dimension 17, "Decimal".
