@@ -40,7 +40,7 @@ namespace ExcelAddIn1
         private static void ScanCD(CellDefs aCD, TUCase aCase)
         {
             TUCase cellsCase = aCase.AddCase("Cells");
-            // Cells whose Type is zero are skipped, so they never appear in the document and are
+            // Cells whose Type is Undef are skipped, so they never appear in the document and are
             // not restored on reading.
             foreach (Cell cell in aCD.Cells) if (cell.Type != CellType.Undef) ScanCell(cell, cellsCase);
         }
